@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.Advertisements;
+
+public class AdScreen : MonoBehaviour
+{
+	public void OnContinue()
+	{
+		LevelManager instance = LevelManager.instance;
+		instance.isLevelLoadRequested = (true);
+		Application.LoadLevel(AdScreen.levelToLoad);
+	}
+
+	public static int levelToLoad
+	{
+		get;
+		set;
+	}
+}

@@ -1,0 +1,302 @@
+using System;
+using System.Xml.Serialization;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CharacterCustomizer : MonoBehaviour
+{
+	public Button skinsButton;
+
+	public Button faceButton;
+
+	public Button hatButton;
+
+	public Button topButton;
+
+	public Button bottomButton;
+
+	public CharacterOutfit[] characters;
+
+	public int targetID;
+
+	public Camera viewCamera;
+
+	public bool isActive;
+
+	public GameObject[] itemLists;
+
+	private int targetAnchor;
+
+	private Transform[] cameraAnchors;
+
+	private Vector3 velocity;
+
+	private bool _listsUpdated = false;
+
+	private const string s_pre = "PLAYER_OUTFIT_";
+
+	private Level previewLevel;
+
+	private bool setPositionsRequested;
+
+	public CharacterOutfit[] characterPrefabs;
+
+	public static CharacterCustomizer instance
+	{
+		get;
+		private set;
+	}
+
+	public CharacterOutfit CurrentCharacter
+	{
+		get
+		{
+			return characters[targetID];
+		}
+	}
+
+	private void Awake()
+	{
+		instance = this;
+		characters = new CharacterOutfit[2];
+	}
+
+	private void Start()
+	{
+		Load();
+		for (int i = 0; i < itemLists.Length; i++)
+		{
+			itemLists[i].gameObject.SetActive(true);
+		}
+	}
+
+	private void Update()
+	{
+		if(!_listsUpdated)
+		{
+			_listsUpdated = true;
+			this.HideAllLists();
+		}
+
+		if (isActive && characters[targetID].gameObject)
+		{
+			viewCamera.transform.position = Vector3.Lerp(viewCamera.transform.position, characters[targetID].transform.position + characters[targetID].transform.forward * 5f + Vector3.up * 2.2f, Time.deltaTime * 2f);
+			viewCamera.transform.rotation = Quaternion.Lerp(viewCamera.transform.rotation, Quaternion.LookRotation(characters[targetID].character.head.transform.position - viewCamera.transform.position, Vector3.up), Time.deltaTime * 2f);
+		}
+		else
+		{
+			if (targetAnchor > cameraAnchors.Length - 1)
+			{
+				targetAnchor = 0;
+			}
+			if ((bool)cameraAnchors[targetAnchor])
+			{
+				if (Vector3.Distance(viewCamera.transform.position, cameraAnchors[targetAnchor].position) < 0.5f)
+				{
+					targetAnchor = UnityEngine.Random.Range(0, cameraAnchors.Length);
+				}
+				velocity += (cameraAnchors[targetAnchor].position - viewCamera.transform.position).normalized * Time.deltaTime * 2f;
+				viewCamera.transform.position += velocity * Time.deltaTime;
+				viewCamera.transform.rotation = Quaternion.Slerp(viewCamera.transform.rotation, cameraAnchors[targetAnchor].rotation, Time.deltaTime * 0.02f);
+				velocity *= 0.69f;
+			}
+		}
+		SetPositions();
+	}
+
+	public void SetTarget(int id)
+	{
+		targetID = id;
+	}
+
+	public void Set(OutfitManager.OutfitPartType category, int index)
+	{
+		Save((int)category, index);
+		switch (category)
+		{
+			case OutfitManager.OutfitPartType.Skin:
+				CurrentCharacter.skinID = index;
+				characterPrefabs[targetID].skinID = index;
+				CurrentCharacter.UpdateTexture();
+				skinsButton.Select();
+				break;
+			case OutfitManager.OutfitPartType.Head:
+				CurrentCharacter.SetHeadPiece(index);
+				characterPrefabs[targetID].SetHeadPiece(index);
+				hatButton.Select();
+				break;
+			case OutfitManager.OutfitPartType.Face:
+				CurrentCharacter.SetFaceProp(index);
+				characterPrefabs[targetID].SetFaceProp(index);
+				faceButton.Select();
+				break;
+			case OutfitManager.OutfitPartType.Torso:
+				CurrentCharacter.upperID = index;
+				characterPrefabs[targetID].upperID = index;
+				CurrentCharacter.UpdateTexture();
+				topButton.Select();
+				break;
+			case OutfitManager.OutfitPartType.Legs:
+				CurrentCharacter.lowerID = index;
+				characterPrefabs[targetID].lowerID = index;
+				CurrentCharacter.UpdateTexture();
+				bottomButton.Select();
+				break;
+		}
+	}
+
+	public void SetEnabled(bool state)
+	{
+		isActive = state;
+	}
+
+	public void ToggleItemList(int id)
+	{
+		bool activeSelf = itemLists[id].activeSelf;
+		HideAllLists();
+		itemLists[id].SetActive(!activeSelf);
+		if (!activeSelf)
+		{
+			Button[] componentsInChildren = itemLists[id].GetComponentsInChildren<Button>();
+			componentsInChildren[0].Select();
+		}
+	}
+
+	public void ShowItemList(int id)
+	{
+		HideAllLists();
+		itemLists[id].SetActive(true);
+		Button[] componentsInChildren = itemLists[id].GetComponentsInChildren<Button>();
+		componentsInChildren[0].Select();
+	}
+
+	public void HideAllLists()
+	{
+		for (int i = 0; i < itemLists.Length; i++)
+		{
+			itemLists[i].SetActive(false);
+		}
+	}
+
+	private void Save(int cat, int id)
+	{
+		PlayerPrefs.SetInt(s_pre + targetID + "_CAT_" + cat, id);
+		PlayerPrefs.Save();
+	}
+
+	private void Save(int cat, int id, int playerID)
+	{
+		PlayerPrefs.SetInt(s_pre + playerID + "_CAT_" + cat, id);
+		PlayerPrefs.Save();
+	}
+
+	private void Load()
+	{
+		int num;
+		for (int i = 0; i < 2; i++)
+		{
+			if (!PlayerPrefs.HasKey(s_pre + i + "_CAT_0"))
+			{
+				Debug.Log("Player " + i + ": no outfit data found. Generating..");
+
+				OutfitManager.instance.GetPlayerStartOutfit(out characterPrefabs[i].skinID, out characterPrefabs[i].headPieceID, out characterPrefabs[i].facePropID, out characterPrefabs[i].upperID, out characterPrefabs[i].lowerID);
+				Save(0, characterPrefabs[i].skinID, i);
+				Save(1, characterPrefabs[i].headPieceID, i);
+				Save(2, characterPrefabs[i].facePropID, i);
+				Save(3, characterPrefabs[i].upperID, i);
+				Save(4, characterPrefabs[i].lowerID, i);
+			}
+			else
+			{
+				num = PlayerPrefs.GetInt(s_pre + i + "_CAT_0", 0);
+				characterPrefabs[i].skinID = num;
+				num = PlayerPrefs.GetInt(s_pre + i + "_CAT_1", 0);
+				characterPrefabs[i].headPieceID = num;
+				num = PlayerPrefs.GetInt(s_pre + i + "_CAT_2", 0);
+				characterPrefabs[i].facePropID = num;
+				num = PlayerPrefs.GetInt(s_pre + i + "_CAT_3", 0);
+				characterPrefabs[i].upperID = num;
+				num = PlayerPrefs.GetInt(s_pre + i + "_CAT_4", 0);
+				characterPrefabs[i].lowerID = num;
+			}
+		}
+	}
+
+	public void Load(int index, out int skin, out int head, out int face, out int shirt, out int pants)
+	{
+		if (!PlayerPrefs.HasKey(s_pre + index + "_CAT_0"))
+		{
+			OutfitManager.instance.GetPlayerStartOutfit(out skin, out head, out face, out shirt, out pants);
+			Save(0, skin, index);
+			Save(1, head, index);
+			Save(2, face, index);
+			Save(3, shirt, index);
+			Save(4, pants, index);
+		}
+		else
+		{
+			int num;
+			num = PlayerPrefs.GetInt(s_pre + index + "_CAT_0", 0);
+			skin = num;
+			num = PlayerPrefs.GetInt(s_pre + index + "_CAT_1", 0);
+			head = num;
+			num = PlayerPrefs.GetInt(s_pre + index + "_CAT_2", 0);
+			face = num;
+			num = PlayerPrefs.GetInt(s_pre + index + "_CAT_3", 0);
+			shirt = num;
+			num = PlayerPrefs.GetInt(s_pre + index + "_CAT_4", 0);
+			pants = num;
+		}
+	}
+
+	private void SetPositions()
+	{
+		if ((bool)this.previewLevel)
+		{
+			if (!this.setPositionsRequested)
+			{
+				return;
+			}
+			this.setPositionsRequested = false;
+			Spawnpoint[] componentsInChildren = this.previewLevel.GetComponentsInChildren<Spawnpoint>();
+			int num = 0;
+			for (int i = 0; i < componentsInChildren.Length; i++)
+			{
+				if (componentsInChildren[i].spawnType != Spawnpoint.SpawnType.AI)
+				{
+					CharacterOutfit original = this.characterPrefabs[num];
+					CharacterOutfit newchar = Instantiate(original, componentsInChildren[i].transform.position, componentsInChildren[i].transform.rotation);
+					CharacterOutfit newChar = newchar;
+					if ((bool)this.characters[num])
+					{
+						DestroyImmediate(this.characters[num].gameObject);
+					}
+					this.characters[num] = newChar;
+					this.characters[num].gameObject.SetActive(true);
+					num++;
+					if (num > 1)
+					{
+						return;
+					}
+				}
+			}
+		}
+	}
+
+	public void SetPreviewPositions(Level level)
+	{
+		this.setPositionsRequested = true;
+		this.previewLevel = level;
+		Camera[] componentsInChildren = level.GetComponentsInChildren<Camera>();
+		this.cameraAnchors = new Transform[componentsInChildren.Length];
+		for (int i = 0; i < componentsInChildren.Length; i++)
+		{
+			this.cameraAnchors[i] = componentsInChildren[i].transform;
+		}
+		if ((bool)this.viewCamera)
+		{
+			this.viewCamera.transform.position = this.cameraAnchors[0].position;
+			this.viewCamera.transform.rotation = this.cameraAnchors[0].rotation;
+		}
+	}
+}

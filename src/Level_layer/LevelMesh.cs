@@ -1,0 +1,299 @@
+using System;
+using MeshGenerator;
+using UnityEngine;
+
+[RequireComponent(typeof(ProceduralMesh))]
+[ExecuteInEditMode]
+public class LevelMesh : MonoBehaviour
+{
+	protected virtual void Start()
+	{
+		base.GetComponent<ProceduralMesh>().ignoreInCombine = (ignoreInCombine);
+		MeshRenderer component = base.GetComponent<MeshRenderer>();
+		base.GetComponent<MeshFilter>().hideFlags = (HideFlags.HideInInspector);
+		component.hideFlags = (HideFlags.HideInInspector);
+		component.receiveShadows = (false);
+		component.shadowCastingMode = (UnityEngine.Rendering.ShadowCastingMode.Off);
+		component.useLightProbes = false;
+		component.reflectionProbeUsage = (UnityEngine.Rendering.ReflectionProbeUsage.Off);
+		if (Application.isPlaying)
+		{
+			this.mesh = base.GetComponent<ProceduralMesh>();
+			this.mesh.material = (material);
+			this.mesh.useInstancedMaterial = false;
+			this.mesh.useInstancedMesh = false;
+			this.mesh.useTexcoordsAsActualSize = true;
+			this.mesh.pivot = (this.pivot);
+			this.mesh.scale = (this.scale);
+			this.UpdateMesh();
+			base.enabled = (false);
+		}
+		else
+		{
+			this.mesh = base.GetComponent<ProceduralMesh>();
+			this.mesh.material = (material);
+			this.mesh.useInstancedMaterial = true;
+			this.mesh.useInstancedMesh = true;
+			this.mesh.useTexcoordsAsActualSize = true;
+			this.mesh.pivot = (this.pivot);
+			this.mesh.scale = (this.scale);
+			this.UpdateMesh();
+		}
+	}
+
+	protected virtual void Update()
+	{
+		if (this.updateRuntime || (Application.isEditor && !Application.isPlaying))
+		{
+			this.mesh.pivot = (this.pivot);
+			this.mesh.scale = (this.scale);
+			this.UpdateMesh();
+		}
+	}
+
+	protected virtual void UpdateMesh()
+	{
+	}
+
+	public bool updateRuntime;
+
+	public Material material;
+
+	[SerializeField]
+	protected ProceduralMesh mesh;
+
+	public bool ignoreInCombine;
+
+	public Vector3 pivot = Vector3.zero;
+
+	public Vector3 scale = Vector3.one;
+
+	public Color color = Color.white;
+}
+
+public class MeshHandle : MonoBehaviour
+{
+	private void OnDrawGizmos()
+	{
+		Gizmos.color = (new Color(1f, 0f, 0f, 0.25f));
+		Gizmos.DrawSphere(base.transform.position, 0.25f);
+		Gizmos.color = (Color.white);
+	}
+}
+
+public class Quad : LevelMesh
+{
+	public bool flipHorizontal;
+
+	public bool flipVertical;
+
+	public Rect textureFrame = new Rect(0f, 0f, 32f, 32f);
+
+	public Color color2 = Color.white;
+
+	protected override void UpdateMesh()
+	{
+		this.mesh.BeginEditMesh();
+		this.mesh.useTexcoordsAsActualSize = true;
+		this.mesh.AddVertex(new Vector3(-0.5f, -0.5f, 0f), Vector3.forward, new Vector2((!this.flipHorizontal) ? textureFrame.xMin : textureFrame.xMax, (!this.flipVertical) ? textureFrame.yMax : textureFrame.yMin), this.color2);
+		this.mesh.AddVertex(new Vector3(-0.5f, 0.5f, 0f), Vector3.forward, new Vector2((!this.flipHorizontal) ? textureFrame.xMin : textureFrame.xMax, (!this.flipVertical) ? textureFrame.yMin : textureFrame.yMax), this.color);
+		this.mesh.AddVertex(new Vector3(0.5f, 0.5f, 0f), Vector3.forward, new Vector2((!this.flipHorizontal) ? textureFrame.xMax : textureFrame.xMin, (!this.flipVertical) ? textureFrame.yMin : textureFrame.yMax), this.color);
+		this.mesh.AddVertex(new Vector3(0.5f, -0.5f, 0f), Vector3.forward, new Vector2((!this.flipHorizontal) ? textureFrame.xMax : textureFrame.xMin, (!this.flipVertical) ? textureFrame.yMax : textureFrame.yMin), this.color2);
+		this.mesh.AddTriangles(new int[]
+		{
+			0,
+			3,
+			2,
+			0,
+			2,
+			1
+		});
+		this.mesh.EndEditMesh();
+	}
+
+	public void Split(int xC = 1, int yC = 1)
+	{
+		if (xC < 2 && yC < 2 || !enabled)
+		{
+			return;
+		}
+
+
+		float width = this.scale.x / xC;
+		float height = this.scale.y / yC;
+
+		enabled = false;
+		base.GetComponent<LevelMesh>().enabled = false;
+		base.GetComponent<MeshRenderer>().enabled = false;
+
+		for(int x = 0; x < xC; x++)
+		{
+			for(int y = 0; y < yC; y++)
+			{
+				Vector3 newScale = new Vector3(width, height, 1f);
+				Vector3 newPos = transform.TransformPoint(new Vector3(newScale.x * x + (scale.x * 0.5f), newScale.y * y + (scale.y * 0.5f), 0));
+				GameObject child = new GameObject("Split quad");
+				Quad splitQuad = child.AddComponent<Quad>();
+
+				splitQuad.transform.position = newPos;
+				splitQuad.transform.rotation = transform.rotation;
+				splitQuad.transform.parent = transform;
+				splitQuad.scale = newScale;
+				splitQuad.textureFrame = textureFrame;
+				splitQuad.color = color;
+				splitQuad.color2 = color2;
+				splitQuad.flipHorizontal = flipHorizontal;
+				splitQuad.flipVertical = flipVertical;
+				splitQuad.material = material;
+
+
+			}
+		}
+
+		
+	}
+}
+
+public class RebuildMeshFromData : MonoBehaviour
+{
+	private void Start()
+	{
+		if (Application.isPlaying)
+		{
+			this.RebuildMesh();
+		}
+	}
+
+	public void RebuildMesh()
+	{
+		ProceduralMesh component = base.GetComponent<ProceduralMesh>();
+		component.BuildMesh();
+	}
+}
+
+[ExecuteInEditMode]
+public class SetVertexColors : MonoBehaviour
+{
+	private void Start()
+	{
+		this.UpdateColor();
+	}
+
+	private void Update()
+	{
+		if (Application.isEditor && !Application.isPlaying)
+		{
+			this.UpdateColor();
+		}
+	}
+
+	private void UpdateColor()
+	{
+		MeshFilter component = base.GetComponent<MeshFilter>();
+		if (!component)
+		{
+			return;
+		}
+		Mesh sharedMesh = component.sharedMesh;
+		Color[] array = new Color[sharedMesh.vertexCount];
+		for (int i = 0; i < array.Length; i++)
+		{
+			array[i] = this.color;
+		}
+		sharedMesh.colors = (array);
+		component.sharedMesh = (sharedMesh);
+	}
+
+	public Color color = Color.white;
+}
+
+public class Tube : LevelMesh
+{
+	public bool caps;
+
+	[HideInInspector]
+	public Transform nodes;
+
+	public Rect textureFrame = new Rect(0f, 0f, 16f, 16f);
+
+	[Range(3f, 16f)]
+	public int sides = 6;
+
+	public float radius = 1f;
+
+	protected override void Start()
+	{
+		if (!nodes)
+		{
+			this.nodes = new GameObject("Nodes").transform;
+			this.nodes.parent = transform;
+			Transform transform = new GameObject("Root").transform;
+			transform.parent = nodes;
+			transform.localPosition = Vector3.zero;
+			Transform transform2 = new GameObject("node").transform;
+			transform2.parent = nodes;
+			transform2.localPosition = Vector3.forward;
+		}
+		base.Start();
+	}
+
+	protected override void UpdateMesh()
+	{
+		if (nodes.childCount < 2)
+		{
+			return;
+		}
+		mesh.BeginEditMesh();
+		int num = 0;
+		foreach (Transform item in nodes)
+		{
+			if (!item.GetComponent<MeshHandle>())
+			{
+				item.gameObject.AddComponent<MeshHandle>();
+			}
+			if (item.name != "Root") item.name = "node " + num;
+			for (int i = 0; i < sides; i++)
+			{
+				Vector3 vector = new Vector3(Mathf.Cos((float)i * 360f / (float)sides * ((float)Math.PI / 180f)), Mathf.Sin((float)i * 360f / (float)sides * ((float)Math.PI / 180f)), 0f);
+				Vector2 uv = new Vector2(textureFrame.xMin + (float)i * (textureFrame.width / (float)sides), ((num % 2 == 0) ? textureFrame.yMin : textureFrame.yMax));
+				mesh.AddVertex(item.localPosition + item.localRotation * vector * radius, (item.localRotation * vector).normalized, uv, color);
+			}
+			num++;
+		}
+		for (int j = 0; j < nodes.childCount - 1; j++)
+		{
+			for (int k = 0; k < sides; k++)
+			{
+				int num2 = (k + 1) % sides;
+				mesh.AddTriangles(new int[]
+				{
+					j * sides + k,
+					j * sides + num2,
+					(j + 1) * sides + num2,
+					j * sides + k,
+					(j + 1) * sides + num2,
+					(j + 1) * sides + k
+				});
+			}
+		}
+		if (caps)
+		{
+			for (int l = 1; l < sides; l++)
+			{
+				mesh.AddTriangles(new int[3]
+				{
+					0,
+					(l + 1) % sides,
+					l
+				});
+				mesh.AddTriangles(new int[3]
+				{
+					sides * (nodes.childCount - 1),
+					sides * (nodes.childCount - 1) + l,
+					sides * (nodes.childCount - 1) + (l + 1) % sides
+				});
+			}
+		}
+		this.mesh.EndEditMesh();
+	}
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+
+public class TouchscreenInputHandler : MonoBehaviour
+{
+	public delegate void OnTouchscreenInputPunch ();
+
+	public int playerIndex;
+
+	public OnTouchscreenInputPunch onPunchLeft;
+	public OnTouchscreenInputPunch onPunchRight;
+	public OnTouchscreenInputPunch onJump;
+	public OnTouchscreenInputPunch onDodge;
+
+	public OnScreenJoystick joystick;
+
+	public void PunchLeft ()
+	{
+		if ( onPunchLeft != null )
+			onPunchLeft ();
+	}
+
+	public void PunchRight ()
+	{
+		if ( onPunchRight != null )
+			onPunchRight ();
+	}
+
+	public void Jump ()
+	{
+		if ( onJump != null )
+			onJump ();
+	}
+
+	public void Block ()
+	{
+		if ( onDodge != null )
+			onDodge ();
+	}
+}

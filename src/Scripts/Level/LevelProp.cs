@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class LevelProp : MonoBehaviour {
+
+
+    void Start() {
+        Renderer[] r = GetComponentsInChildren<Renderer>();
+
+    }
+
+    void Update() {
+ 
+    }
+}
