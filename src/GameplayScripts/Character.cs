@@ -1020,6 +1020,7 @@ public class Character : MonoBehaviour
 
     void Update()
     {
+        UpdateHighlight();
         if(!stats.isAlive)
         {
             unconsciousParticles.transform.position = head.transform.position - head.transform.right * 0.5f +

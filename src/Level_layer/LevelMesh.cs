@@ -226,7 +226,7 @@ public class Tube : LevelMesh
 		if (!nodes)
 		{
 			this.nodes = new GameObject("Nodes").transform;
-			this.nodes.parent = transform;
+			this.nodes.parent = base.transform;
 			Transform transform = new GameObject("Root").transform;
 			transform.parent = nodes;
 			transform.localPosition = Vector3.zero;

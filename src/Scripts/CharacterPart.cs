@@ -96,7 +96,7 @@ public class CharacterPart : MonoBehaviour
                     {
                         otherPart.owner.face.MakeNoise(gruntObject.clip.length, true);
                     }
-                    if (otherPart.owner.stats.controllerType == CharacterInput.InputType.CPU && owner.stats.controllerType == CharacterInput.InputType.Player)
+                    if (otherPart.owner.stats.controllerType == CharacterInput.InputType.CPU && owner.stats.controllerType == CharacterInput.InputType.Human)
                     {
                         StatisticsManager.OnPlayerPunchLanded(owner.stats.playerIndex);
                         owner.stats.OnPunchLanded();
@@ -105,7 +105,7 @@ public class CharacterPart : MonoBehaviour
                     if (otherPart.owner.stats.TakeDamage(forceMagnitude * owner.stats.Combo))
                     {
                         GameManager.instance.OnKnockout(owner, otherPart.owner);
-                        if (otherPart.owner.stats.controllerType == CharacterInput.InputType.CPU && owner.stats.controllerType == CharacterInput.InputType.Player)
+                        if (otherPart.owner.stats.controllerType == CharacterInput.InputType.CPU && owner.stats.controllerType == CharacterInput.InputType.Human)
                         {
                             owner.stats.RefillStamina();
                         }

@@ -78,7 +78,7 @@ public class CharacterStats : MonoBehaviour
 
         if (isAlive)
         {
-            if (controllerType == CharacterInput.InputType.Player)
+            if (controllerType == CharacterInput.InputType.Human)
             {
                 comboMultiplier = Mathf.MoveTowards(comboMultiplier, 1f, Time.deltaTime * comboDrain);
                 //health regain only if had a combo in the last couple seconds that was working on the player, not CPU
@@ -127,7 +127,7 @@ public class CharacterStats : MonoBehaviour
 
     public void OnHitDelivered()
     {
-        if (controllerType == CharacterInput.InputType.Player)
+        if (controllerType == CharacterInput.InputType.Human)
         {
             comboMultiplier += comboBonus;
         }

@@ -12,7 +12,7 @@ public class PickupCollector : MonoBehaviour
         {
             for (int i = availableWeapons.Count - 1; i > -1; --i)
             {
-                if (owner.stats.controllerType == CharacterInput.InputType.Player)
+                if (owner.stats.controllerType == CharacterInput.InputType.Human)
                 {
                     availableWeapons[i].OnPlayerHovering(true);
                 }
@@ -55,7 +55,7 @@ public class PickupCollector : MonoBehaviour
             if (weapon && weapon.isAttached == false )
             {
                 availableWeapons.Remove(weapon);
-                if (owner.stats.controllerType == CharacterInput.InputType.Player)
+                if (owner.stats.controllerType == CharacterInput.InputType.Human)
                 {
                     weapon.OnPlayerHovering(false);
                 }

@@ -70,7 +70,7 @@ public class OutfitListEntry : MonoBehaviour
 	{
 		get
 		{
-			return false;
+			return itemInfo.unlockLevel > PlayerLevel.CurrentLevel;
 		}
 	}
 }

@@ -13,5 +13,15 @@ public class ScrollToFollowSelection : MonoBehaviour
 
 	private void Update()
 	{
+		GameObject selected = UnityEngine.EventSystems.EventSystem.current ? UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject : null;
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			if (buttons[i] && buttons[i].gameObject == selected)
+			{
+				Vector3 position = contentRoot.transform.localPosition;
+				position.y = -buttons[i].transform.localPosition.y;
+				contentRoot.transform.localPosition = position;
+			}
+		}
 	}
 }

@@ -88,6 +88,20 @@ public class FaceController : MonoBehaviour {
         mouthSideAngle = Mathf.Lerp(mouthSideAngle, mouthSideTargetAngle, Time.deltaTime * 10);
         jaw.localRotation = Quaternion.Euler(mouthSideAngle, mouthOpenAngle, 0);
 
+        // Nose bleed
+        if (noseBleed > 0) {
+            if (!noseBleedParticles.isPlaying) {
+                noseBleedParticles.Play();
+                bloodDrops.Play();
+            }
+            noseBleed -= Time.deltaTime;
+            if (noseBleed <= 0) {
+                noseBleed = 0;
+                noseBleedParticles.Stop();
+                bloodDrops.Stop();
+            }
+        }
+
         // Blinking
         if (owner.stats.isAlive) {
             if (isBlinking) {
@@ -154,6 +168,7 @@ public class FaceController : MonoBehaviour {
         mouthTargetOpenAngle = Random.Range(maxMouthOpenAngle * 0.75f, maxMouthOpenAngle);
 
         if (wet) {
+            droolParticles.Play();
         }
     }
 

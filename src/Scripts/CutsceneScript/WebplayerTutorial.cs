@@ -12,7 +12,10 @@ public class WebplayerTutorial : MonoBehaviour
 
 	private void Start ()
 	{
-		gameObject.SetActive( false );
+		viewPosition = transform.position;
+		hiddenPosition = viewPosition - new Vector3( 2000f, 0f, 0f );
+		if ( !( playerIndex == 0 ? GameServices.player1FirstGame : GameServices.player2FirstGame ) )
+			gameObject.SetActive( false );
 	}
 
 	private void Update ()

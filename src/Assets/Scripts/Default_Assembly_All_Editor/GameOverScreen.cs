@@ -23,12 +23,12 @@ public class GameOverScreen : MonoBehaviour
 
 	private void Update()
 	{
-		if(group.state == MenuRibbon.RibbonState.Open)
+		if(group.state == MenuRibbon.RibbonState.Opened)
 		{
 			delayTimer += Time.unscaledDeltaTime;
 			
-			scoreView.state = delayTimer > scoreDelay ? MenuRibbon.RibbonState.Open : MenuRibbon.RibbonState.Closed;
-			buttonsView.state = delayTimer > buttonsDelay ? MenuRibbon.RibbonState.Open : MenuRibbon.RibbonState.Closed;
+			scoreView.state = delayTimer > scoreDelay ? MenuRibbon.RibbonState.Opened : MenuRibbon.RibbonState.Closed;
+			buttonsView.state = delayTimer > buttonsDelay ? MenuRibbon.RibbonState.Opened : MenuRibbon.RibbonState.Closed;
 		}
 		else
 		{

@@ -234,22 +234,48 @@ public class OutfitManager: MonoBehaviour
 
 
     public void AddHeadProp(OutfitProp prop){
+        OutfitPropInfo[] temp = new OutfitPropInfo[hats.Length + 1];
+        hats.CopyTo(temp, 0);
+        temp[hats.Length] = new OutfitPropInfo{ name = prop.friendlyName, type = prop.partType, unlockLevel = prop.unlockLevel, prop = prop, index = hats.Length };
+        hats = temp;
     }
 
     public void AddFaceProp(OutfitProp prop){
+        OutfitPropInfo[] temp = new OutfitPropInfo[faceProps.Length + 1];
+        faceProps.CopyTo(temp, 0);
+        temp[faceProps.Length] = new OutfitPropInfo{ name = prop.friendlyName, type = prop.partType, unlockLevel = prop.unlockLevel, prop = prop, index = faceProps.Length };
+        faceProps = temp;
     }
 
     public void UpdateHatPrefabs(OutfitProp[] _hats){
+        hats = new OutfitPropInfo[0];
+        for (int i = 0; i < _hats.Length; i++) {
+            AddHeadProp(_hats[i]);
+        }
+        hats = SortProps(hats);
     }
 
     public void UpdateFacePrefabs(OutfitProp[] _face){
+        faceProps = new OutfitPropInfo[0];
+        for (int i = 0; i < _face.Length; i++) {
+            AddFaceProp(_face[i]);
+        }
+        faceProps = SortProps(faceProps);
     }
 
 
     public void UpdatePantsTextures(Texture2D[] _pants){
+        pants = new OutfitPartInfo[_pants.Length];
+        for (int i = 0; i < _pants.Length; i++) {
+            pants[i] = new OutfitPartInfo{ name = _pants[i].name, type = OutfitPartType.Legs, texture = _pants[i], index = i };
+        }
     }
 
     public void UpdateShirtsTextures(Texture2D[] _shirts){
+        shirts = new OutfitPartInfo[_shirts.Length];
+        for (int i = 0; i < _shirts.Length; i++) {
+            shirts[i] = new OutfitPartInfo{ name = _shirts[i].name, type = OutfitPartType.Torso, texture = _shirts[i], index = i };
+        }
     }
 
 

@@ -56,7 +56,7 @@ public class ArenaGameAI : AIBase
 			case GameManager.GameMode.ArenaCoop:
 			for(int i = 0; i < agents.Length; i++)
 			{
-				agents[i].SetStance((Random.Range(0, 100) < 10 ? (AICharacter.AIStance.Attack) : (AICharacter.AIStance.ApproachWidely)), 1.0f);
+				agents[i].SetStance((Random.Range(0, 100) < 10 ? (AICharacter.AIStance.Attack) : (AICharacter.AIStance.Neutral)), 1.0f);
 			}
 			return(true);
 			#endregion

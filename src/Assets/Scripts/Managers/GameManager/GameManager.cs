@@ -157,7 +157,23 @@ public class GameManager : MonoBehaviour
 	public Character CreatePlayer(int index, Spawnpoint spawn)
 	{
 		var Player = (Character)Instantiate(characterPrefab, spawn.transform.position, spawn.transform.rotation);
-		Player.gameObject.AddComponent<TouchscreenInput>().playerIndex = index;
+		CharacterInput input;
+		if(GameServices.instance.useTouchscreenControls)
+		{
+			var touch = Player.gameObject.AddComponent<TouchscreenInput>();
+			touch.playerIndex = index;
+			input = touch;
+		}
+		else
+		{
+			var keyboard = Player.gameObject.AddComponent<KeyboardInput>();
+			keyboard.playerIndex = index;
+			input = keyboard;
+		}
+		input.characterColor = PlayerIndicator.playerColors[index];
+		var indicator = Player.gameObject.AddComponent<PlayerIndicator>();
+		indicator.playerIndex = index;
+		indicator.material = Player.playerMarkerMaterial;
 		playerInstances.Add(Player);
         Player.stats.controllerType = CharacterInput.InputType.Human;
         Player.stats.playerIndex = index;
