@@ -101,8 +101,8 @@ namespace UnityEngine
                 if (before[i] == subtree[i].activeInHierarchy) continue;
                 foreach (Component c in subtree[i].components.ToArray())
                 {
-                    if (value) EngineHost.Activate(c);
-                    else if (c.awoken && c is Behaviour b && b.enabled) EngineHost.Send(c, "OnDisable");
+                    if (!c.awoken) { if (value) EngineHost.Activate(c); }
+                    else if (c is Behaviour b && b.enabled) EngineHost.Send(c, value ? "OnEnable" : "OnDisable");
                 }
             }
         }
