@@ -68,6 +68,7 @@ namespace Tests
         [Fact]
         public void KnockedOutPlayerEndsTheGameWithResultsAndXP()
         {
+            System.IO.File.WriteAllText(prefs, "LANRATO_PLAYER_XP\t95\n");
             var game = (ArenaGame)Match();
             var enemy = WaitForEnemy();
             int landed = KnockOut(Player(), enemy);
@@ -76,7 +77,8 @@ namespace Tests
             KnockOut(attacker, Player());
             Assert.False(Player().stats.isAlive);
             Assert.All(game.aiInstances, a => Assert.True(a.isPeaceful));
-            Assert.Equal(1 + 10 * 1 + 1 * landed, PlayerPrefs.GetInt("LANRATO_PLAYER_XP"));
+            Assert.Equal(95 + 1 + 10 * 1 + 1 * landed - 100, PlayerPrefs.GetInt("LANRATO_PLAYER_XP"));
+            Assert.Equal(2, PlayerPrefs.GetInt("LANRATO_PLAYER_LEVEL"));
             var hud = Find<Hud>();
             Assert.Equal(MenuRibbon.RibbonState.Closed, hud.gameOverMenu.state);
             Run("wait 2.1");
@@ -86,7 +88,10 @@ namespace Tests
             Run("wait 4");
             Assert.Equal("PROGRESS TO LEVEL 2", TextOf("LevelText"));
             Run("wait 7");
-            Assert.Equal("NEW HIGH SCORE!", TextOf("Result1"));
+            Assert.Equal("LEVEL UP!", TextOf("LevelText"));
+            Assert.Equal("LEVEL UP!", TextOf("Result1"));
+            Run("wait 4");
+            Assert.Equal("NEW HIGH SCORE!", TextOf("Result2"));
             Assert.Equal("RETRY", UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.name);
         }
 
