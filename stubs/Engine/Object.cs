@@ -183,8 +183,6 @@ namespace UnityEngine
             var m = EngineHost.FindMethod(GetType(), methodName);
             return StartCoroutine((IEnumerator)m.Invoke(this, null));
         }
-        public void StopAllCoroutines() => EngineHost.coroutines.RemoveAll(c => c.owner == this);
-        public static void print(object message) => Debug.Log(message);
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }

@@ -16,8 +16,6 @@ namespace UnityEngine
         public float drag;
         public float angularDrag = 0.05f;
         public float maxAngularVelocity = 7f;
-        public bool isKinematic;
-        public bool useGravity = true;
         public Vector3 velocity;
         public Vector3 angularVelocity;
 

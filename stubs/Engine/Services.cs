@@ -17,7 +17,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
-        public static int frameCount => EngineHost.frameCount;
 
         internal static void Reset()
         {
@@ -86,7 +85,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Application.Log(message?.ToString(), LogType.Log);
-        public static void LogWarning(object message) => Application.Log(message?.ToString(), LogType.Warning);
         public static void LogError(object message) => Application.Log(message?.ToString(), LogType.Error);
         public static void LogException(Exception e) => Application.Log(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace, LogType.Exception);
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
@@ -187,6 +185,5 @@ namespace UnityEngine
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(layers, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < layers.Length ? layers[layer] : "";
     }
 }
