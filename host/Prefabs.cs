@@ -222,7 +222,7 @@ namespace Host
 
         static OutfitListEntry Entry()
         {
-            var entry = Make.Button<Button>("Entry", null).gameObject.AddComponent<OutfitListEntry>();
+            var entry = Make.Button("Entry", null).gameObject.AddComponent<OutfitListEntry>();
             entry.textView = entry.GetComponentInChildren<Text>();
             entry.itemInfo = new OutfitManager.OutfitPartInfo();
             entry.idleColor0 = Color.white;

@@ -82,7 +82,7 @@ namespace UnityEngine
                 if (load.Value != null) { load.Value.isDone = true; continue; }
                 Application.loadedLevel = load.Key;
                 foreach (Component c in Live().ToArray())
-                    if (c is MonoBehaviour mb && mb.isActiveAndEnabled && mb.awoken && !mb.destroyed) Send(mb, "OnLevelWasLoaded", load.Key);
+                    if (c is MonoBehaviour mb && mb.isActiveAndEnabled && mb.awoken) Send(mb, "OnLevelWasLoaded", load.Key);
             }
         }
 
@@ -128,7 +128,7 @@ namespace UnityEngine
             try
             {
                 object result = m.Invoke(c, m.GetParameters().Length == 1 ? new[] { arg } : null);
-                if (result is IEnumerator routine) EngineHost.StartCoroutine((MonoBehaviour)c, routine);
+                if (result is IEnumerator routine) StartCoroutine((MonoBehaviour)c, routine);
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             return true;

@@ -119,7 +119,7 @@ namespace UnityEngine
         public Vector3 center;
         public Vector3 size = Vector3.one;
         internal override Vector3 Center => transform.TransformPoint(center);
-        Vector3 Half => Vector3.Scale(Vector3.Scale(size, transform.lossyScale), new Vector3(0.5f, 0.5f, 0.5f));
+        Vector3 Half => Vector3.Scale(size, transform.lossyScale) * 0.5f;
         Vector3 ToLocal(Vector3 p) => Quaternion.Inverse(transform.rotation) * (p - Center);
 
         internal override Vector3 Closest(Vector3 p)

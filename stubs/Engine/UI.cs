@@ -79,11 +79,8 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.SceneManagement
 {
-    // Unity's scene manager: the game loads scenes through Application, so nothing more is here.
-    public static class SceneManager
-    {
-        public static void LoadScene(string sceneName) => Application.LoadLevel(sceneName);
-    }
+    // Unity's scene manager: the game names this namespace but loads its scenes through Application.
+    public static class SceneManager { }
 }
 
 namespace UnityEngine.EventSystems
