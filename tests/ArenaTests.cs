@@ -107,7 +107,7 @@ namespace Tests
                 var input = Player(i).GetComponent<TouchscreenInput>();
                 Assert.Equal(i, input.playerIndex);
                 Assert.Equal(PlayerIndicator.playerColors[i], input.characterColor);
-                Assert.Equal(i, Player(i).GetComponent<PlayerIndicator>().playerIndex);
+                Assert.Equal(i, Player(i).hip.GetComponent<PlayerIndicator>().playerIndex);
                 Assert.True(hud.playerStatusIndicators[i + 2].gameObject.activeSelf);
                 Assert.Same(Player(i).stats, hud.playerStatusIndicators[i + 2].stats);
                 Assert.True(hud.touchscreenInputs[i + 1].activeSelf);

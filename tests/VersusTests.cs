@@ -36,6 +36,14 @@ namespace Tests
             Assert.False(GameServices.allowPlayerInput);
             Run("wait 3.2");
             Assert.Equal("THE GAME IS TIED AT 0 - 0", TextOf("Result1"));
+
+            Run("click RETRY", "wait 3.5");
+            game = (VersusGame)GameManager.instance;
+            Player(1).stats.toughness = 0.01f;
+            KnockOut(Player(0), Player(1));
+            Assert.Equal(new[] { 1, 0 }, game.scores);
+            Run("wait 3.2");
+            Assert.Equal("THE GAME IS 1 - 0 FOR PLAYER 1", TextOf("Result1"));
         }
     }
 }

@@ -197,6 +197,8 @@ namespace Tests
             var tutorial = Find<WebplayerTutorial>(t => t.playerIndex == 0);
             Assert.NotNull(tutorial);
             Assert.Equal(1, PlayerPrefs.GetInt("LANRATO_P1_PLAYCOUNT"));
+            Assert.Null(Find<WebplayerTutorial>(t => t.playerIndex == 1));
+            Assert.Equal(0, PlayerPrefs.GetInt("LANRATO_P2_PLAYCOUNT"));
             Run("wait 7");
             Assert.False(tutorial.gameObject.activeSelf);
 
@@ -207,7 +209,7 @@ namespace Tests
 
             var marker = Find<ProceduralMesh>(m => m.name == "Marker");
             Assert.Equal(Color.red, marker.GetComponent<MeshFilter>().sharedMesh.colors[0]);
-            Player().transform.position = new Vector3(3, 0, 3);
+            Player().hip.transform.position = new Vector3(3, 0, 3);
             Run("wait 2");
             Assert.True(Vector3.Distance(marker.transform.position, new Vector3(3, 0.52f, 3)) < 0.01f);
 

@@ -14,7 +14,7 @@ public class WebplayerTutorial : MonoBehaviour
 	{
 		viewPosition = transform.position;
 		hiddenPosition = viewPosition - new Vector3( 2000f, 0f, 0f );
-		if ( !( playerIndex == 0 ? GameServices.player1FirstGame : GameServices.player2FirstGame ) )
+		if ( playerIndex >= GameManager.instance.playerInstances.Count || !( playerIndex == 0 ? GameServices.player1FirstGame : GameServices.player2FirstGame ) )
 			gameObject.SetActive( false );
 	}
 

@@ -171,7 +171,7 @@ public class GameManager : MonoBehaviour
 			input = keyboard;
 		}
 		input.characterColor = PlayerIndicator.playerColors[index];
-		var indicator = Player.gameObject.AddComponent<PlayerIndicator>();
+		var indicator = Player.hip.gameObject.AddComponent<PlayerIndicator>();
 		indicator.playerIndex = index;
 		indicator.material = Player.playerMarkerMaterial;
 		playerInstances.Add(Player);

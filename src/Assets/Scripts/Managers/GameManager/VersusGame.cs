@@ -36,6 +36,7 @@ public class VersusGame : GameManager
         if (isNewGame)
         {
             scores = new int[2];
+            persistentScores = scores;
             isNewGame = false;
         }
         else
