@@ -78,7 +78,7 @@ namespace Host
                     foreach (var h in released.GetComponents<IPointerUpHandler>()) h.OnPointerUp(new PointerEventData(EventSystem.current));
                     break;
                 case "show":
-                    foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
+                    foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(OnScreen))
                         output.WriteLine(text.name + ": " + text.text);
                     var selected = EventSystem.current ? EventSystem.current.currentSelectedGameObject : null;
                     output.WriteLine("selected: " + (selected ? selected.name : "none"));
@@ -89,13 +89,25 @@ namespace Host
             }
         }
 
-        // The active object named X or whose label shows X; X#2 is the second such.
+        // What stands on a closed ribbon is off screen, where no player sees or presses it.
+        static bool OnScreen(Component c)
+        {
+            for (Transform t = c.transform; t != null; t = t.parent)
+            {
+                var group = t.GetComponent<MenuRibbonGroup>();
+                var ribbon = t.GetComponent<MenuRibbon>();
+                if (group && group.state == MenuRibbon.RibbonState.Closed || ribbon && ribbon.state == MenuRibbon.RibbonState.Closed) return false;
+            }
+            return true;
+        }
+
+        // The active object on screen named X or whose label shows X; X#2 is the second such.
         static T Find<T>(string what, TextWriter output) where T : Component
         {
             int nth = 1, hash = what.LastIndexOf('#');
             if (hash > 0 && int.TryParse(what.Substring(hash + 1), out nth)) what = what.Substring(0, hash);
             else nth = 1;
-            var found = UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.name == what ||
+            var found = UnityEngine.Object.FindObjectsOfType<T>().Where(OnScreen).Where(c => c.name == what ||
                 c.GetComponentsInChildren<Text>().Any(t => t.text == what) && !(c is Transform)).Skip(nth - 1).FirstOrDefault();
             if (found == null) output.WriteLine("Nothing active called " + what);
             return found;

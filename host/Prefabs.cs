@@ -152,9 +152,9 @@ namespace Host
             screen.buttonsView = Make.Add<MenuRibbon>("ButtonsRibbon", hud.gameOverMenu.transform, true);
             hud.gameOverDefaultButton = Make.Button("RETRY", screen.buttonsView.transform, hud, "Retry");
             Make.Button("MENU", screen.buttonsView.transform, hud, "ExitToMenu");
-            Make.Button("SHARE", screen.buttonsView.transform, hud, "ShareReplay");
-            Make.Button("WATCH", screen.buttonsView.transform, hud, "WatchReplay");
             hud.everyplayRibbon = Make.Obj("EveryplayRibbon", t, true);
+            Make.Button("SHARE", hud.everyplayRibbon.transform, hud, "ShareReplay");
+            Make.Button("WATCH", hud.everyplayRibbon.transform, hud, "WatchReplay");
             hud.everyplayRibbon.SetActive(false);
             for (int i = 0; i < 2; i++)
             {
@@ -171,7 +171,8 @@ namespace Host
             Transform t = level.transform;
             level.baseMaterial = Make.Material(name, color);
             level.lightParameters = new Level.Lighting { lightmap = Make.Texture("Lightmap", Color.white, 4), lightDir = new Vector3(0.3f, -1f, 0.2f), fog = 0.01f, fogColor = new Color(0.5f, 0.5f, 0.5f) };
-            level.cameraBounds = new Level.CameraBounds();
+            // The camera stands on the +z side, above the players, looking back at them (the keyboard's axes are turned to match).
+            level.cameraBounds = new Level.CameraBounds { offset = new Vector3(0, 3, 5), minX = -8, maxX = 8, minZ = -5, maxZ = 6, minHeight = 2, maxHeight = 6 };
             level.friendlyName = name;
             level.unlockLevel = unlockLevel;
             level.gameObject.AddComponent<LevelMeshCombiner>();

@@ -44,7 +44,10 @@ namespace Host
 
         void Game<T>(string name) where T : GameManager
         {
-            Basics().gameObject.AddComponent<CaptureScreen>();
+            Camera camera = Basics();
+            camera.gameObject.AddComponent<CaptureScreen>();
+            camera.transform.position = new Vector3(0, 4, 5);
+            camera.transform.rotation = Quaternion.LookRotation(new Vector3(0, -3, -5));
             var game = Make.Add<T>(name);
             game.characterPrefab = prefabs.character;
             game.hudPrefab = prefabs.hud;
@@ -186,6 +189,8 @@ namespace Host
             credits.gameObject.SetActive(false);
 
             var banner = Make.Add<SteamBanner>("SteamBanner", m, true);
+            banner.offside = 800f;
+            banner.transitionSpeed = 800f;
             banner.texts = new[] { Make.Text("Point1", banner.transform), Make.Text("Point2", banner.transform) };
             banner.voteNowText = Make.Text("VoteNow", banner.transform, "VOTE NOW!");
             banner.textScaleCurve = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 1.2f));

@@ -118,7 +118,7 @@ namespace Tests
             KnockOut(Player(1), WaitForEnemy());
             Assert.Equal(new[] { 0, 1 }, game.score);
             foreach (var p in game.playerInstances.ToArray()) { p.stats.toughness = 0.01f; KnockOut(WaitForEnemy(), p); }
-            Run("wait 2.1", "click MENU", "wait 0.1");
+            Run("wait 5.1", "click MENU", "wait 0.1");
             Assert.Equal(1, PlayerPrefs.GetInt("KUJA_STATISTIC_11"));
             Assert.NotNull(Find<MainMenu>());
         }
@@ -151,9 +151,9 @@ namespace Tests
             var game = (ArenaGame)GameManager.instance;
             Player().stats.toughness = 0.01f;
             KnockOut(WaitForEnemy(), Player());
-            Run("click RETRY");
+            Find<Hud>().Retry();
             Assert.Same(game, GameManager.instance);
-            Run("wait 2.1", "click RETRY", "wait 1.5");
+            Run("wait 5.1", "click RETRY", "wait 1.5");
             Assert.NotSame(game, GameManager.instance);
             Assert.True(Player().stats.isAlive);
             Assert.Equal(3, StatisticsRead(1));

@@ -19,7 +19,7 @@ namespace Tests
             Assert.Equal(MenuRibbon.RibbonState.Opened, Menu.levelSelectionMenu.state);
             Assert.Equal(MenuRibbon.RibbonState.Closed, Menu.mainMenu.state);
             Assert.Equal(0f, Menu.levelSelectionMenu.transform.localPosition.x, 1);
-            Run("click BACK#2", "wait 0.5");
+            Run("click BACK", "wait 0.5");
             Assert.Equal(MenuRibbon.RibbonState.Opened, Menu.mainMenu.state);
             Assert.Equal(MenuRibbon.RibbonState.Closed, Menu.levelSelectionMenu.state);
             Assert.Equal(-200f, Menu.levelSelectionMenu.transform.localPosition.x, 1);
@@ -94,7 +94,10 @@ namespace Tests
             Assert.Equal("RAGDOLL BRAWLS", TextOf("Point1"));
             Run("wait 3");
             Assert.Equal("FIGHT WAVES OF ENEMIES", TextOf("Point2"));
-            Run("wait 3");
+            Run("wait 0.1");
+            Assert.Equal(new Vector3(0, 32, 0), Find<Text>(t => t.name == "Point2").transform.localPosition);
+            Assert.Equal(new Vector3(-800, 32, 0), Find<Text>(t => t.name == "Point1").transform.localPosition);
+            Run("wait 2.9");
             Assert.Equal("PLAY WITH A FRIEND", TextOf("Point1"));
 
             Run("key Space", "wait 0.1");

@@ -23,7 +23,7 @@ namespace Tests
             Assert.Contains("TOTAL OF 0 ENEMIES BEATEN UP WITH WEAPONS", lines);
             Assert.DoesNotContain(lines, l => l.StartsWith("PLAYER 2"));
 
-            Run("key Escape", "wait 3", "key Escape", "wait 0.1", "click EXIT", "wait 0.1");
+            Run("wait 3", "key Escape", "wait 0.1", "click EXIT", "wait 0.1");
             Start();
             Run("wait 1", "click SINGLE", "click PLAY", "wait 1");
             lines = Enumerable.Range(0, 60).Select(_ => StatisticsManager.instance.GetStatisticsInfo()).ToList();

@@ -23,7 +23,7 @@ namespace Tests
             Assert.False(GameServices.allowPlayerInput);
             Run("wait 3.2");
             Assert.Equal("THE GAME IS 1 - 0 FOR PLAYER 2", TextOf("Result1"));
-            Run("click RETRY", "wait 1.5");
+            Run("wait 2", "click RETRY", "wait 1.5");
             var again = (VersusGame)GameManager.instance;
             Assert.NotSame(game, again);
             Assert.Equal(new[] { 0, 1 }, again.scores);
@@ -37,7 +37,7 @@ namespace Tests
             Run("wait 3.2");
             Assert.Equal("THE GAME IS TIED AT 0 - 0", TextOf("Result1"));
 
-            Run("click RETRY", "wait 3.5");
+            Run("wait 2", "click RETRY", "wait 3.5");
             game = (VersusGame)GameManager.instance;
             Player(1).stats.toughness = 0.01f;
             KnockOut(Player(0), Player(1));

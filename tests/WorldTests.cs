@@ -124,7 +124,7 @@ namespace Tests
                 Assert.Equal("0", Everyplay.Metadata["Knocked out"]);
                 Assert.True(Find<Hud>().everyplayRibbon.activeSelf);
                 System.Console.SetOut(printed);
-                Run("click WATCH", "click SHARE", "click MENU", "wait 0.1");
+                Run("click WATCH", "click SHARE", "wait 3", "click MENU", "wait 0.1");
                 Assert.Contains("playing the last recording", printed.ToString());
                 Assert.Contains("sharing the last recording", printed.ToString());
                 Assert.Contains("Failed", logs);
