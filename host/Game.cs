@@ -21,7 +21,10 @@ namespace Host
             Start(args.Contains("--touch"), prefs >= 0 && prefs + 1 < args.Length ? args[prefs + 1] : null);
             string line;
             while (!EngineHost.quitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit")
-                Command(line, Console.Out);
+            {
+                try { Command(line, Console.Out); }
+                catch (FormatException) { Console.WriteLine("Not a number in: " + line.Trim()); }
+            }
             PlayerPrefs.Save();
         }
 

@@ -35,9 +35,26 @@ namespace Tests
             Run("wait 5.1");
             Assert.Equal(0.6f, game.aiInstances.Where(a => a.gameObject.activeSelf).Max(a => a.stats.toughness), 3);
             Assert.Equal(3, game.aiInstances.Count(a => a.gameObject.activeSelf));
-            Run("wait 1");
-            Assert.Contains(game.aiInstances, a => a.gameObject.activeSelf && a.GetComponent<AICharacter>().stance == AICharacter.AIStance.Attack);
+            bool Attacks() => game.aiInstances.Any(a => a.gameObject.activeSelf && a.GetComponent<AICharacter>().stance == AICharacter.AIStance.Attack);
+            for (int frame = 0; frame < 180 && !Attacks(); frame++) EngineHost.Run(1);
+            Assert.True(Attacks());
             Assert.All(game.aiInstances, a => Assert.Equal(CharacterInput.InputType.CPU, a.stats.controllerType));
+        }
+
+        [Fact]
+        public void TheAIChoosesItsAttackerEveryThreeSeconds()
+        {
+            Match();
+            var enemy = WaitForEnemy().GetComponent<AICharacter>();
+            Run("wait 3.5");
+            int chosen = 0;
+            for (int frame = 0; frame < 210; frame++)
+            {
+                enemy.stance = AICharacter.AIStance.Neutral;
+                EngineHost.Run(1);
+                if (enemy.stance == AICharacter.AIStance.Attack) chosen++;
+            }
+            Assert.InRange(chosen, 1, 2);
         }
 
         [Fact]
@@ -117,7 +134,12 @@ namespace Tests
 
             KnockOut(Player(1), WaitForEnemy());
             Assert.Equal(new[] { 0, 1 }, game.score);
-            foreach (var p in game.playerInstances.ToArray()) { p.stats.toughness = 0.01f; KnockOut(WaitForEnemy(), p); }
+            Player(0).stats.toughness = 0.01f;
+            KnockOut(WaitForEnemy(), Player(0));
+            Run("drag Joystick#2 150 100", "wait 0.05");
+            Assert.NotEqual(Vector3.zero, Player(1).preferredVelocity);
+            Player(1).stats.toughness = 0.01f;
+            KnockOut(WaitForEnemy(), Player(1));
             Run("wait 5.1", "click MENU", "wait 0.1");
             Assert.Equal(1, PlayerPrefs.GetInt("KUJA_STATISTIC_11"));
             Assert.NotNull(Find<MainMenu>());

@@ -37,6 +37,22 @@ namespace Tests
         }
 
         [Fact]
+        public void AHitPushesTheNearestAIHardest()
+        {
+            Match();
+            var enemy = WaitForEnemy();
+            Run("wait 0.05");
+            Vector3 hip = enemy.hip.transform.position;
+            float Push(float distance)
+            {
+                Vector3 before = enemy.forcedVelocity;
+                AIBase.ApplyGlobalImpulse(hip + Vector3.right * distance, 100f, 3f);
+                return (enemy.forcedVelocity - before).magnitude;
+            }
+            Assert.True(Push(0.5f) > Push(2.5f));
+        }
+
+        [Fact]
         public void CombosGrowForPlayersOnlyAndFadeGrabsHoldAndReleaseAndJumpsNeedGround()
         {
             Match();

@@ -30,8 +30,13 @@ namespace Tests
             var cube = level.AddCube().GetComponent<Cube>();
             Assert.All(new LevelMesh[] { quad, tube, cube }, m => Assert.Same(level.baseMaterial, m.material));
             Assert.Same(level.transform, cube.transform.parent);
+            tube.updateRuntime = true;
             Run("wait 0.05");
             Assert.Equal(36 + 6, cube.GetComponent<MeshFilter>().sharedMesh.triangles.Length);
+            float radius = tube.GetComponent<MeshFilter>().sharedMesh.vertices.Max(v => v.x);
+            tube.scale *= 2;
+            Run("wait 0.05");
+            Assert.Equal(2 * radius, tube.GetComponent<MeshFilter>().sharedMesh.vertices.Max(v => v.x), 3);
             Assert.False(quad.enabled);
             quad.enabled = true;
             quad.scale = new Vector3(4, 2, 1);
@@ -41,6 +46,8 @@ namespace Tests
             var parts = quad.GetComponentsInChildren<Quad>().Where(q => q != quad).ToList();
             Assert.Equal(4, parts.Count);
             Assert.All(parts, p => Assert.Equal(new Vector3(2, 1, 1), p.scale));
+            Assert.Equal(new[] { "(-1.00, -0.50, 0.00)", "(-1.00, 0.50, 0.00)", "(1.00, -0.50, 0.00)", "(1.00, 0.50, 0.00)" },
+                parts.Select(p => (p.transform.position - quad.transform.position).ToString()).OrderBy(v => v));
             quad.Split(2, 2);
             Assert.Equal(5, quad.GetComponentsInChildren<Quad>().Length);
         }

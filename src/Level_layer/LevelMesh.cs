@@ -26,7 +26,7 @@ public class LevelMesh : MonoBehaviour
 			this.mesh.pivot = (this.pivot);
 			this.mesh.scale = (this.scale);
 			this.UpdateMesh();
-			base.enabled = (false);
+			base.enabled = (this.updateRuntime);
 		}
 		else
 		{
@@ -131,7 +131,7 @@ public class Quad : LevelMesh
 			for(int y = 0; y < yC; y++)
 			{
 				Vector3 newScale = new Vector3(width, height, 1f);
-				Vector3 newPos = transform.TransformPoint(new Vector3(newScale.x * x + (scale.x * 0.5f), newScale.y * y + (scale.y * 0.5f), 0));
+				Vector3 newPos = transform.TransformPoint(new Vector3(newScale.x * (x + 0.5f) - (scale.x * 0.5f), newScale.y * (y + 0.5f) - (scale.y * 0.5f), 0));
 				GameObject child = new GameObject("Split quad");
 				Quad splitQuad = child.AddComponent<Quad>();
 

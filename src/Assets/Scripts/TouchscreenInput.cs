@@ -34,7 +34,10 @@ public class TouchscreenInput : CharacterInput {
             }
         }
 
-        moveDirection = handler.joystick.direction;
+        if (handler)
+        {
+            moveDirection = handler.joystick.direction;
+        }
 
 		if (attackTarget) {
 			attackTargetPosition = attackTarget.head.position;

@@ -67,8 +67,8 @@ public class AIBase : MonoBehaviour
 						Vector3 dir = instance.agents[i].character.hip.transform.position - point;
 						if(dir.magnitude <= range)
 						{
-							float scaledForce = Mathf.Clamp(dir.magnitude/range,0,1.0f)*force;
-							instance.agents[i].character.AddImpulse(dir*scaledForce);
+							float scaledForce = (1.0f - Mathf.Clamp(dir.magnitude/range,0,1.0f))*force;
+							instance.agents[i].character.AddImpulse(dir.normalized*scaledForce);
 						}
 					}					
 				}

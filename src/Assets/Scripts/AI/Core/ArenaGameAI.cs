@@ -80,6 +80,7 @@ public class ArenaGameAI : AIBase
 		if(null != Attacker)
 		{
 			Attacker.SetStance(AICharacter.AIStance.Attack, 2.0f);
+			lastAttackerSwitchTime = Time.time;
 		}
 		else
 		{

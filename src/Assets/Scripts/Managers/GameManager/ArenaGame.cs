@@ -105,12 +105,12 @@ public class ArenaGame : GameManager
 					if(playerInstances[i].stats.isAlive == true)
 					{
 						gameover = false;
-                        GameServices.allowPlayerInput = false;
                         break;
 					}
 				}
 				if(gameover)
 				{
+                    GameServices.allowPlayerInput = false;
                     foreach (var ai in aiInstances)
                     {
                         ai.isPeaceful = true;
