@@ -5,8 +5,8 @@ using UnityEngine;
 
 public class AudioManager : MonoBehaviour
 {
-	private const string sfx_path = "LANRATO_SETTINGS_SFX_VOLUME";
-	private const string music_path = "LANRATO_SETTINGS_MUSIC_VOLUME";
+	private const string sfxVolumeKey = "LANRATO_SETTINGS_SFX_VOLUME";
+	private const string musicVolumeKey = "LANRATO_SETTINGS_MUSIC_VOLUME";
 
 	// id of pooled audio objects
 	public string audioObjectPoolName;
@@ -39,7 +39,7 @@ public class AudioManager : MonoBehaviour
 	{
 		sfxVolume = vol;
 
-		PlayerPrefs.SetFloat( sfx_path, sfxVolume );
+		PlayerPrefs.SetFloat( sfxVolumeKey, sfxVolume );
 		PlayerPrefs.Save();
 	}
 
@@ -47,7 +47,7 @@ public class AudioManager : MonoBehaviour
 	{
 		musicVolume = vol;
 
-		PlayerPrefs.SetFloat( music_path, musicVolume );
+		PlayerPrefs.SetFloat( musicVolumeKey, musicVolume );
 		PlayerPrefs.Save();
 
 		musicSource.volume = vol * volumeMultiplier;
@@ -80,8 +80,8 @@ public class AudioManager : MonoBehaviour
 		musicSource.playOnAwake = false;
 
 		instance = this;
-		sfxVolume = PlayerPrefs.GetFloat( sfx_path, 0.5f );
-		musicVolume = PlayerPrefs.GetFloat( music_path, 0.5f );
+		sfxVolume = PlayerPrefs.GetFloat( sfxVolumeKey, 0.5f );
+		musicVolume = PlayerPrefs.GetFloat( musicVolumeKey, 0.5f );
 		musicSource.volume = musicVolume * volumeMultiplier;
 		DontDestroyOnLoad( gameObject );
 	}

@@ -793,9 +793,9 @@ public class Character : MonoBehaviour
 
             for (int i = 0; i < 4; i++)
             {
-                if(Time.time > lastDefesivePeacefulAnimationChange[i] + Random.Range(0.65f, 25f) && Random.Range(0, 100) > 80)
+                if(Time.time > lastDefensivePeacefulAnimationChange[i] + Random.Range(0.65f, 25f) && Random.Range(0, 100) > 80)
                 {
-                    lastDefesivePeacefulAnimationChange[i] = Time.time;
+                    lastDefensivePeacefulAnimationChange[i] = Time.time;
                     defensivePeacefulWeight[i] = Random.Range(0f, 100f);
                 }
                 
@@ -1011,7 +1011,7 @@ public class Character : MonoBehaviour
     //the character is peaceful, which means it wont attack
     public bool isPeaceful = false;
     //which defence joints have been changed
-    float[] lastDefesivePeacefulAnimationChange = new float[4];
+    float[] lastDefensivePeacefulAnimationChange = new float[4];
     float[] defensivePeacefulWeight = new float[4];
 
     //highlight tint

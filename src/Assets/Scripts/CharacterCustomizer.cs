@@ -33,7 +33,7 @@ public class CharacterCustomizer : MonoBehaviour
 
 	private bool _listsUpdated = false;
 
-	private const string s_pre = "PLAYER_OUTFIT_";
+	private const string outfitKeyPrefix = "PLAYER_OUTFIT_";
 
 	private Level previewLevel;
 
@@ -157,8 +157,8 @@ public class CharacterCustomizer : MonoBehaviour
 		itemLists[id].SetActive(!activeSelf);
 		if (!activeSelf)
 		{
-			Button[] componentsInChildren = itemLists[id].GetComponentsInChildren<Button>();
-			componentsInChildren[0].Select();
+			Button[] buttons = itemLists[id].GetComponentsInChildren<Button>();
+			buttons[0].Select();
 		}
 	}
 
@@ -166,8 +166,8 @@ public class CharacterCustomizer : MonoBehaviour
 	{
 		HideAllLists();
 		itemLists[id].SetActive(true);
-		Button[] componentsInChildren = itemLists[id].GetComponentsInChildren<Button>();
-		componentsInChildren[0].Select();
+		Button[] buttons = itemLists[id].GetComponentsInChildren<Button>();
+		buttons[0].Select();
 	}
 
 	public void HideAllLists()
@@ -180,13 +180,13 @@ public class CharacterCustomizer : MonoBehaviour
 
 	private void Save(int cat, int id)
 	{
-		PlayerPrefs.SetInt(s_pre + targetID + "_CAT_" + cat, id);
+		PlayerPrefs.SetInt(outfitKeyPrefix + targetID + "_CAT_" + cat, id);
 		PlayerPrefs.Save();
 	}
 
 	private void Save(int cat, int id, int playerID)
 	{
-		PlayerPrefs.SetInt(s_pre + playerID + "_CAT_" + cat, id);
+		PlayerPrefs.SetInt(outfitKeyPrefix + playerID + "_CAT_" + cat, id);
 		PlayerPrefs.Save();
 	}
 
@@ -195,7 +195,7 @@ public class CharacterCustomizer : MonoBehaviour
 		int num;
 		for (int i = 0; i < 2; i++)
 		{
-			if (!PlayerPrefs.HasKey(s_pre + i + "_CAT_0"))
+			if (!PlayerPrefs.HasKey(outfitKeyPrefix + i + "_CAT_0"))
 			{
 				Debug.Log("Player " + i + ": no outfit data found. Generating..");
 
@@ -208,15 +208,15 @@ public class CharacterCustomizer : MonoBehaviour
 			}
 			else
 			{
-				num = PlayerPrefs.GetInt(s_pre + i + "_CAT_0", 0);
+				num = PlayerPrefs.GetInt(outfitKeyPrefix + i + "_CAT_0", 0);
 				characterPrefabs[i].skinID = num;
-				num = PlayerPrefs.GetInt(s_pre + i + "_CAT_1", 0);
+				num = PlayerPrefs.GetInt(outfitKeyPrefix + i + "_CAT_1", 0);
 				characterPrefabs[i].headPieceID = num;
-				num = PlayerPrefs.GetInt(s_pre + i + "_CAT_2", 0);
+				num = PlayerPrefs.GetInt(outfitKeyPrefix + i + "_CAT_2", 0);
 				characterPrefabs[i].facePropID = num;
-				num = PlayerPrefs.GetInt(s_pre + i + "_CAT_3", 0);
+				num = PlayerPrefs.GetInt(outfitKeyPrefix + i + "_CAT_3", 0);
 				characterPrefabs[i].upperID = num;
-				num = PlayerPrefs.GetInt(s_pre + i + "_CAT_4", 0);
+				num = PlayerPrefs.GetInt(outfitKeyPrefix + i + "_CAT_4", 0);
 				characterPrefabs[i].lowerID = num;
 			}
 		}
@@ -224,7 +224,7 @@ public class CharacterCustomizer : MonoBehaviour
 
 	public void Load(int index, out int skin, out int head, out int face, out int shirt, out int pants)
 	{
-		if (!PlayerPrefs.HasKey(s_pre + index + "_CAT_0"))
+		if (!PlayerPrefs.HasKey(outfitKeyPrefix + index + "_CAT_0"))
 		{
 			OutfitManager.instance.GetPlayerStartOutfit(out skin, out head, out face, out shirt, out pants);
 			Save(0, skin, index);
@@ -236,15 +236,15 @@ public class CharacterCustomizer : MonoBehaviour
 		else
 		{
 			int num;
-			num = PlayerPrefs.GetInt(s_pre + index + "_CAT_0", 0);
+			num = PlayerPrefs.GetInt(outfitKeyPrefix + index + "_CAT_0", 0);
 			skin = num;
-			num = PlayerPrefs.GetInt(s_pre + index + "_CAT_1", 0);
+			num = PlayerPrefs.GetInt(outfitKeyPrefix + index + "_CAT_1", 0);
 			head = num;
-			num = PlayerPrefs.GetInt(s_pre + index + "_CAT_2", 0);
+			num = PlayerPrefs.GetInt(outfitKeyPrefix + index + "_CAT_2", 0);
 			face = num;
-			num = PlayerPrefs.GetInt(s_pre + index + "_CAT_3", 0);
+			num = PlayerPrefs.GetInt(outfitKeyPrefix + index + "_CAT_3", 0);
 			shirt = num;
-			num = PlayerPrefs.GetInt(s_pre + index + "_CAT_4", 0);
+			num = PlayerPrefs.GetInt(outfitKeyPrefix + index + "_CAT_4", 0);
 			pants = num;
 		}
 	}
@@ -258,23 +258,23 @@ public class CharacterCustomizer : MonoBehaviour
 				return;
 			}
 			this.setPositionsRequested = false;
-			Spawnpoint[] componentsInChildren = this.previewLevel.GetComponentsInChildren<Spawnpoint>();
-			int num = 0;
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			Spawnpoint[] spawnpoints = this.previewLevel.GetComponentsInChildren<Spawnpoint>();
+			int characterIndex = 0;
+			for (int i = 0; i < spawnpoints.Length; i++)
 			{
-				if (componentsInChildren[i].spawnType != Spawnpoint.SpawnType.AI)
+				if (spawnpoints[i].spawnType != Spawnpoint.SpawnType.AI)
 				{
-					CharacterOutfit original = this.characterPrefabs[num];
-					CharacterOutfit newchar = Instantiate(original, componentsInChildren[i].transform.position, componentsInChildren[i].transform.rotation);
+					CharacterOutfit original = this.characterPrefabs[characterIndex];
+					CharacterOutfit newchar = Instantiate(original, spawnpoints[i].transform.position, spawnpoints[i].transform.rotation);
 					CharacterOutfit newChar = newchar;
-					if ((bool)this.characters[num])
+					if ((bool)this.characters[characterIndex])
 					{
-						DestroyImmediate(this.characters[num].gameObject);
+						DestroyImmediate(this.characters[characterIndex].gameObject);
 					}
-					this.characters[num] = newChar;
-					this.characters[num].gameObject.SetActive(true);
-					num++;
-					if (num > 1)
+					this.characters[characterIndex] = newChar;
+					this.characters[characterIndex].gameObject.SetActive(true);
+					characterIndex++;
+					if (characterIndex > 1)
 					{
 						return;
 					}
@@ -287,11 +287,11 @@ public class CharacterCustomizer : MonoBehaviour
 	{
 		this.setPositionsRequested = true;
 		this.previewLevel = level;
-		Camera[] componentsInChildren = level.GetComponentsInChildren<Camera>();
-		this.cameraAnchors = new Transform[componentsInChildren.Length];
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Camera[] cameras = level.GetComponentsInChildren<Camera>();
+		this.cameraAnchors = new Transform[cameras.Length];
+		for (int i = 0; i < cameras.Length; i++)
 		{
-			this.cameraAnchors[i] = componentsInChildren[i].transform;
+			this.cameraAnchors[i] = cameras[i].transform;
 		}
 		if ((bool)this.viewCamera)
 		{

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-//Controls Game Effects (Particles, Sounds, etc.) for Collisonz
+//Controls Game Effects (Particles, Sounds, etc.) for Collisions
 public class CollisionResponse : MonoBehaviour
 {
 	#region Variables

@@ -114,7 +114,7 @@ public class GameServices : MonoBehaviour {
         }
     }
 
-    public void SEtReplayMetadata(Dictionary<string, object> data) {
+    public void SetReplayMetadata(Dictionary<string, object> data) {
         if (isEveryplayReady) {
             Everyplay.SetMetadata(data);
         }

@@ -179,7 +179,7 @@ public class Hud : MonoBehaviour
 						gameOverMenu.state = MenuRibbon.RibbonState.Opened;
 						break;
 					}
-					GameServices.instance.SEtReplayMetadata(metadata);
+					GameServices.instance.SetReplayMetadata(metadata);
 					GameServices.instance.StopRecording();
 					allowRetry = true;
 				}

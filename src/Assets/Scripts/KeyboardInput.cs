@@ -4,9 +4,8 @@ public class KeyboardInput : CharacterInput {
 	public int playerIndex;
 
 	float[] attackAxes;
-	float att_0, att_1;
-	float jump, _jump;
-	float _block;
+	float attackLeft, attackRight;
+	float jump, previousJump;
 
 	protected override void Start() {
 		inputType = InputType.Human;
@@ -26,34 +25,34 @@ public class KeyboardInput : CharacterInput {
 		moveDirection.x = -Input.GetAxis("Player " + (playerIndex + 1) + " Horizontal");
 		moveDirection.y = -Input.GetAxis("Player " + (playerIndex + 1) + " Vertical");
 		jump = Input.GetAxis("Player " + (playerIndex + 1) + " Jump");
-		att_0 = Input.GetAxis("Player " + (playerIndex + 1) + " Attack Left");
-		att_1 = Input.GetAxis("Player " + (playerIndex + 1) + " Attack Right");
+		attackLeft = Input.GetAxis("Player " + (playerIndex + 1) + " Attack Left");
+		attackRight = Input.GetAxis("Player " + (playerIndex + 1) + " Attack Right");
 
 		// Handle button pressing boilerplate
-		if (attackAxes[0] <= 0 && att_0 > 0 && att_0 > 0.33f) {
+		if (attackAxes[0] <= 0 && attackLeft > 0 && attackLeft > 0.33f) {
 			Attack(0, attackTargetPosition);
 		}
 
-		if (attackAxes[1] <= 0 && att_1 > 0.1f) {
+		if (attackAxes[1] <= 0 && attackRight > 0.1f) {
 			Attack(1, attackTargetPosition);
 		}
 
-		if (_jump <= 0 && jump > 0) {
+		if (previousJump <= 0 && jump > 0) {
 			Jump();
 		}
 
-		_jump = jump;
-		attackAxes[0] = att_0;
-		attackAxes[1] = att_1;
+		previousJump = jump;
+		attackAxes[0] = attackLeft;
+		attackAxes[1] = attackRight;
 
 		// Track hold timer
-		if (att_0 > 0.1f) {
+		if (attackLeft > 0.1f) {
 			attackHoldTimer[0] += Time.deltaTime;
 		}
 		else {
 			attackHoldTimer[0] = 0;
 		}
-		if (att_1 > 0.1f) {
+		if (attackRight > 0.1f) {
 			attackHoldTimer[1] += Time.deltaTime;
 		}
 		else {

@@ -9,13 +9,13 @@ public class LevelMesh : MonoBehaviour
 	protected virtual void Start()
 	{
 		base.GetComponent<ProceduralMesh>().ignoreInCombine = (ignoreInCombine);
-		MeshRenderer component = base.GetComponent<MeshRenderer>();
+		MeshRenderer meshRenderer = base.GetComponent<MeshRenderer>();
 		base.GetComponent<MeshFilter>().hideFlags = (HideFlags.HideInInspector);
-		component.hideFlags = (HideFlags.HideInInspector);
-		component.receiveShadows = (false);
-		component.shadowCastingMode = (UnityEngine.Rendering.ShadowCastingMode.Off);
-		component.useLightProbes = false;
-		component.reflectionProbeUsage = (UnityEngine.Rendering.ReflectionProbeUsage.Off);
+		meshRenderer.hideFlags = (HideFlags.HideInInspector);
+		meshRenderer.receiveShadows = (false);
+		meshRenderer.shadowCastingMode = (UnityEngine.Rendering.ShadowCastingMode.Off);
+		meshRenderer.useLightProbes = false;
+		meshRenderer.reflectionProbeUsage = (UnityEngine.Rendering.ReflectionProbeUsage.Off);
 		if (Application.isPlaying)
 		{
 			this.mesh = base.GetComponent<ProceduralMesh>();
@@ -189,19 +189,19 @@ public class SetVertexColors : MonoBehaviour
 
 	private void UpdateColor()
 	{
-		MeshFilter component = base.GetComponent<MeshFilter>();
-		if (!component)
+		MeshFilter meshFilter = base.GetComponent<MeshFilter>();
+		if (!meshFilter)
 		{
 			return;
 		}
-		Mesh sharedMesh = component.sharedMesh;
-		Color[] array = new Color[sharedMesh.vertexCount];
-		for (int i = 0; i < array.Length; i++)
+		Mesh sharedMesh = meshFilter.sharedMesh;
+		Color[] colors = new Color[sharedMesh.vertexCount];
+		for (int i = 0; i < colors.Length; i++)
 		{
-			array[i] = this.color;
+			colors[i] = this.color;
 		}
-		sharedMesh.colors = (array);
-		component.sharedMesh = (sharedMesh);
+		sharedMesh.colors = (colors);
+		meshFilter.sharedMesh = (sharedMesh);
 	}
 
 	public Color color = Color.white;
@@ -227,12 +227,12 @@ public class Tube : LevelMesh
 		{
 			this.nodes = new GameObject("Nodes").transform;
 			this.nodes.parent = base.transform;
-			Transform transform = new GameObject("Root").transform;
-			transform.parent = nodes;
-			transform.localPosition = Vector3.zero;
-			Transform transform2 = new GameObject("node").transform;
-			transform2.parent = nodes;
-			transform2.localPosition = Vector3.forward;
+			Transform root = new GameObject("Root").transform;
+			root.parent = nodes;
+			root.localPosition = Vector3.zero;
+			Transform node = new GameObject("node").transform;
+			node.parent = nodes;
+			node.localPosition = Vector3.forward;
 		}
 		base.Start();
 	}
@@ -244,34 +244,34 @@ public class Tube : LevelMesh
 			return;
 		}
 		mesh.BeginEditMesh();
-		int num = 0;
+		int nodeIndex = 0;
 		foreach (Transform item in nodes)
 		{
 			if (!item.GetComponent<MeshHandle>())
 			{
 				item.gameObject.AddComponent<MeshHandle>();
 			}
-			if (item.name != "Root") item.name = "node " + num;
+			if (item.name != "Root") item.name = "node " + nodeIndex;
 			for (int i = 0; i < sides; i++)
 			{
 				Vector3 vector = new Vector3(Mathf.Cos((float)i * 360f / (float)sides * ((float)Math.PI / 180f)), Mathf.Sin((float)i * 360f / (float)sides * ((float)Math.PI / 180f)), 0f);
-				Vector2 uv = new Vector2(textureFrame.xMin + (float)i * (textureFrame.width / (float)sides), ((num % 2 == 0) ? textureFrame.yMin : textureFrame.yMax));
+				Vector2 uv = new Vector2(textureFrame.xMin + (float)i * (textureFrame.width / (float)sides), ((nodeIndex % 2 == 0) ? textureFrame.yMin : textureFrame.yMax));
 				mesh.AddVertex(item.localPosition + item.localRotation * vector * radius, (item.localRotation * vector).normalized, uv, color);
 			}
-			num++;
+			nodeIndex++;
 		}
 		for (int j = 0; j < nodes.childCount - 1; j++)
 		{
 			for (int k = 0; k < sides; k++)
 			{
-				int num2 = (k + 1) % sides;
+				int nextSide = (k + 1) % sides;
 				mesh.AddTriangles(new int[]
 				{
 					j * sides + k,
-					j * sides + num2,
-					(j + 1) * sides + num2,
+					j * sides + nextSide,
+					(j + 1) * sides + nextSide,
 					j * sides + k,
-					(j + 1) * sides + num2,
+					(j + 1) * sides + nextSide,
 					(j + 1) * sides + k
 				});
 			}

@@ -21,7 +21,7 @@ public class ResultViewer : MonoBehaviour
 	
 	private bool showLevelupLabel;
 
-	private bool isInitilaized;
+	private bool isInitialized;
 
 	private void Start()
 	{
@@ -37,7 +37,7 @@ public class ResultViewer : MonoBehaviour
 				showLevelupUI = true;
 			}
 
-			if(!isInitilaized)
+			if(!isInitialized)
 			{
 				Init();
 			}
@@ -56,11 +56,11 @@ public class ResultViewer : MonoBehaviour
 
 	private void Init()
 	{
-		if(!isInitilaized)
+		if(!isInitialized)
 		{
 			labels[currentLabelIndex].text = StatisticsManager.instance.GetStatisticsInfo();
 		}
-		isInitilaized = true;
+		isInitialized = true;
 	}
 
 	private void SwapLabels()

@@ -156,17 +156,17 @@ public class StatisticsManager : MonoBehaviour
 		}
 		switch(GameManager.gameMode){
 			case GameManager.GameMode.Versus:
-				VersusGame G = GameManager.instance as VersusGame;
+				VersusGame versusGame = GameManager.instance as VersusGame;
 				switch(index){
 					case FORCE_SHOW_RESULTS:
 						forcedNextStat = -1;
-						if(G.scores[0] == G.scores[1]){
-							return "THE GAME IS TIED AT "+G.scores[0]+" - "+G.scores[1];
+						if(versusGame.scores[0] == versusGame.scores[1]){
+							return "THE GAME IS TIED AT "+versusGame.scores[0]+" - "+versusGame.scores[1];
 						}
-						if(G.scores[0] > G.scores[1]){
-							return "THE GAME IS "+G.scores[0]+" - "+G.scores[1]+" FOR PLAYER 1";
+						if(versusGame.scores[0] > versusGame.scores[1]){
+							return "THE GAME IS "+versusGame.scores[0]+" - "+versusGame.scores[1]+" FOR PLAYER 1";
 						}
-						return "THE GAME IS "+G.scores[1]+" - "+G.scores[0]+" FOR PLAYER 2";
+						return "THE GAME IS "+versusGame.scores[1]+" - "+versusGame.scores[0]+" FOR PLAYER 2";
 					case 1:
 						return "PLAYER 1 LANDED "+punchesLandedInMatch[0]+" OF "+punchesInMatch[0]	+" PUNCHES";
 					case 2:
@@ -179,7 +179,7 @@ public class StatisticsManager : MonoBehaviour
 				break;
 			case GameManager.GameMode.ArenaSingle:
 			case GameManager.GameMode.ArenaCoop:
-				ArenaGame A = GameManager.instance as ArenaGame;
+				ArenaGame arenaGame = GameManager.instance as ArenaGame;
 				switch(index){
 				case FORCE_SHOW_RESULTS:
 					if(isHighScore){
@@ -187,11 +187,11 @@ public class StatisticsManager : MonoBehaviour
 					}else{
 						forcedNextStat = -1;
 					}
-					return "KNOCKED OUT "+A.GetCombinedScoreString()+" OF THEM!";
+					return "KNOCKED OUT "+arenaGame.GetCombinedScoreString()+" OF THEM!";
 				case 1:	
 					if(GameManager.gameMode == GameManager.GameMode.ArenaCoop){
 						forcedNextStat  = 1001;
-						return "PLAYER 1 KNOCKED OUT "+A.GetScoreString(0)+" ENEMIES";
+						return "PLAYER 1 KNOCKED OUT "+arenaGame.GetScoreString(0)+" ENEMIES";
 					}
 					forcedNextStat = -1;
 					return GetStatisticsInfo ();
@@ -218,7 +218,7 @@ public class StatisticsManager : MonoBehaviour
 					if(GameManager.gameMode != GameManager.GameMode.ArenaCoop){
 						return GetStatisticsInfo ();
 					}
-					return "PLAYER 2 KNOCKED OUT "+A.GetScoreString(1)+" ENEMIES";
+					return "PLAYER 2 KNOCKED OUT "+arenaGame.GetScoreString(1)+" ENEMIES";
 				case 2001:
 					forcedNextStat = -1;
 					if(GameManager.gameMode != GameManager.GameMode.ArenaCoop){

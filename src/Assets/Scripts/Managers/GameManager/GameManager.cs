@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-//The core of the project; manages spanwning Characters
+//The core of the project; manages spawning Characters
 
 public class GameManager : MonoBehaviour
 {	
@@ -188,7 +188,7 @@ public class GameManager : MonoBehaviour
 		AI.gameObject.AddComponent<AICharacter>();
 		AI.stats.controllerType = CharacterInput.InputType.CPU;
 		aiInstances.Add(AI);
-		AI.GetComponent<CharacterOutfit>().RandmoizeOutfit();
+		AI.GetComponent<CharacterOutfit>().RandomizeOutfit();
 		return(AI);
 	}
 	
