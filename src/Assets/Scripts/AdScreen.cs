@@ -5,8 +5,7 @@ public class AdScreen : MonoBehaviour
 {
 	public void OnContinue()
 	{
-		LevelManager instance = LevelManager.instance;
-		instance.isLevelLoadRequested = (true);
+		LevelManager.instance.isLevelLoadRequested = true;
 		Application.LoadLevel(AdScreen.levelToLoad);
 	}
 

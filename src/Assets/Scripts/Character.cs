@@ -586,7 +586,6 @@ public class Character : MonoBehaviour
 
             //If upper leg is not lifted, apply "step" force to hip and upper body to "force" step
             //  otherwise it will be quite impossible to balance and advance at the same time
-            float sinWalk = Mathf.Sin(walkCyclePhase);
             if (leftHipUp)
             {
                 hip.AddForceAtPosition(Vector3.up * upForce * stepBodyForce * Level.Current.gravityMultiplier,

@@ -89,7 +89,7 @@ public class CharacterCustomizer : MonoBehaviour
 			{
 				targetAnchor = 0;
 			}
-			if ((bool)cameraAnchors[targetAnchor])
+			if (cameraAnchors[targetAnchor])
 			{
 				if (Vector3.Distance(viewCamera.transform.position, cameraAnchors[targetAnchor].position) < 0.5f)
 				{
@@ -192,7 +192,6 @@ public class CharacterCustomizer : MonoBehaviour
 
 	private void Load()
 	{
-		int num;
 		for (int i = 0; i < 2; i++)
 		{
 			if (!PlayerPrefs.HasKey(outfitKeyPrefix + i + "_CAT_0"))
@@ -208,16 +207,11 @@ public class CharacterCustomizer : MonoBehaviour
 			}
 			else
 			{
-				num = PlayerPrefs.GetInt(outfitKeyPrefix + i + "_CAT_0", 0);
-				characterPrefabs[i].skinID = num;
-				num = PlayerPrefs.GetInt(outfitKeyPrefix + i + "_CAT_1", 0);
-				characterPrefabs[i].headPieceID = num;
-				num = PlayerPrefs.GetInt(outfitKeyPrefix + i + "_CAT_2", 0);
-				characterPrefabs[i].facePropID = num;
-				num = PlayerPrefs.GetInt(outfitKeyPrefix + i + "_CAT_3", 0);
-				characterPrefabs[i].upperID = num;
-				num = PlayerPrefs.GetInt(outfitKeyPrefix + i + "_CAT_4", 0);
-				characterPrefabs[i].lowerID = num;
+				characterPrefabs[i].skinID = PlayerPrefs.GetInt(outfitKeyPrefix + i + "_CAT_0", 0);
+				characterPrefabs[i].headPieceID = PlayerPrefs.GetInt(outfitKeyPrefix + i + "_CAT_1", 0);
+				characterPrefabs[i].facePropID = PlayerPrefs.GetInt(outfitKeyPrefix + i + "_CAT_2", 0);
+				characterPrefabs[i].upperID = PlayerPrefs.GetInt(outfitKeyPrefix + i + "_CAT_3", 0);
+				characterPrefabs[i].lowerID = PlayerPrefs.GetInt(outfitKeyPrefix + i + "_CAT_4", 0);
 			}
 		}
 	}
@@ -235,23 +229,17 @@ public class CharacterCustomizer : MonoBehaviour
 		}
 		else
 		{
-			int num;
-			num = PlayerPrefs.GetInt(outfitKeyPrefix + index + "_CAT_0", 0);
-			skin = num;
-			num = PlayerPrefs.GetInt(outfitKeyPrefix + index + "_CAT_1", 0);
-			head = num;
-			num = PlayerPrefs.GetInt(outfitKeyPrefix + index + "_CAT_2", 0);
-			face = num;
-			num = PlayerPrefs.GetInt(outfitKeyPrefix + index + "_CAT_3", 0);
-			shirt = num;
-			num = PlayerPrefs.GetInt(outfitKeyPrefix + index + "_CAT_4", 0);
-			pants = num;
+			skin = PlayerPrefs.GetInt(outfitKeyPrefix + index + "_CAT_0", 0);
+			head = PlayerPrefs.GetInt(outfitKeyPrefix + index + "_CAT_1", 0);
+			face = PlayerPrefs.GetInt(outfitKeyPrefix + index + "_CAT_2", 0);
+			shirt = PlayerPrefs.GetInt(outfitKeyPrefix + index + "_CAT_3", 0);
+			pants = PlayerPrefs.GetInt(outfitKeyPrefix + index + "_CAT_4", 0);
 		}
 	}
 
 	private void SetPositions()
 	{
-		if ((bool)this.previewLevel)
+		if (this.previewLevel)
 		{
 			if (!this.setPositionsRequested)
 			{
@@ -264,10 +252,8 @@ public class CharacterCustomizer : MonoBehaviour
 			{
 				if (spawnpoints[i].spawnType != Spawnpoint.SpawnType.AI)
 				{
-					CharacterOutfit original = this.characterPrefabs[characterIndex];
-					CharacterOutfit newchar = Instantiate(original, spawnpoints[i].transform.position, spawnpoints[i].transform.rotation);
-					CharacterOutfit newChar = newchar;
-					if ((bool)this.characters[characterIndex])
+					CharacterOutfit newChar = Instantiate(this.characterPrefabs[characterIndex], spawnpoints[i].transform.position, spawnpoints[i].transform.rotation);
+					if (this.characters[characterIndex])
 					{
 						DestroyImmediate(this.characters[characterIndex].gameObject);
 					}
@@ -293,7 +279,7 @@ public class CharacterCustomizer : MonoBehaviour
 		{
 			this.cameraAnchors[i] = cameras[i].transform;
 		}
-		if ((bool)this.viewCamera)
+		if (this.viewCamera)
 		{
 			this.viewCamera.transform.position = this.cameraAnchors[0].position;
 			this.viewCamera.transform.rotation = this.cameraAnchors[0].rotation;

@@ -81,7 +81,6 @@ public class CharacterInput : MonoBehaviour {
 				var toTarget = (attackTarget.hip.transform.position - character.hip.transform.position).normalized;
 				var dot = Vector3.Dot(character.hip.transform.up, toTarget);
 				var turnForce = dot * -turnToAttackTargetForce;
-				var faceAttackTarget = Vector3.Dot(character.hip.transform.forward, toTarget);
 				character.externalTurnForce = turnForce;
 			}
 

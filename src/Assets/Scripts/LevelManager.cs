@@ -39,7 +39,7 @@ public class LevelManager : MonoBehaviour {
         if (currentLevel) {
             DestroyImmediate(currentLevel.gameObject);
         }
-        currentLevel = (Level)Instantiate(levels[selectedLevel], Vector3.zero, Quaternion.identity);
+        currentLevel = Instantiate(levels[selectedLevel], Vector3.zero, Quaternion.identity);
     }
 
     public void SetLevel(int index) {

@@ -1,4 +1,3 @@
-using System;
 using MeshGenerator;
 using UnityEngine;
 
@@ -8,35 +7,35 @@ public class LevelMesh : MonoBehaviour
 {
 	protected virtual void Start()
 	{
-		base.GetComponent<ProceduralMesh>().ignoreInCombine = (ignoreInCombine);
+		base.GetComponent<ProceduralMesh>().ignoreInCombine = ignoreInCombine;
 		MeshRenderer meshRenderer = base.GetComponent<MeshRenderer>();
-		base.GetComponent<MeshFilter>().hideFlags = (HideFlags.HideInInspector);
-		meshRenderer.hideFlags = (HideFlags.HideInInspector);
-		meshRenderer.receiveShadows = (false);
-		meshRenderer.shadowCastingMode = (UnityEngine.Rendering.ShadowCastingMode.Off);
+		base.GetComponent<MeshFilter>().hideFlags = HideFlags.HideInInspector;
+		meshRenderer.hideFlags = HideFlags.HideInInspector;
+		meshRenderer.receiveShadows = false;
+		meshRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
 		meshRenderer.useLightProbes = false;
-		meshRenderer.reflectionProbeUsage = (UnityEngine.Rendering.ReflectionProbeUsage.Off);
+		meshRenderer.reflectionProbeUsage = UnityEngine.Rendering.ReflectionProbeUsage.Off;
 		if (Application.isPlaying)
 		{
 			this.mesh = base.GetComponent<ProceduralMesh>();
-			this.mesh.material = (material);
+			this.mesh.material = material;
 			this.mesh.useInstancedMaterial = false;
 			this.mesh.useInstancedMesh = false;
 			this.mesh.useTexcoordsAsActualSize = true;
-			this.mesh.pivot = (this.pivot);
-			this.mesh.scale = (this.scale);
+			this.mesh.pivot = this.pivot;
+			this.mesh.scale = this.scale;
 			this.UpdateMesh();
-			base.enabled = (this.updateRuntime);
+			base.enabled = this.updateRuntime;
 		}
 		else
 		{
 			this.mesh = base.GetComponent<ProceduralMesh>();
-			this.mesh.material = (material);
+			this.mesh.material = material;
 			this.mesh.useInstancedMaterial = true;
 			this.mesh.useInstancedMesh = true;
 			this.mesh.useTexcoordsAsActualSize = true;
-			this.mesh.pivot = (this.pivot);
-			this.mesh.scale = (this.scale);
+			this.mesh.pivot = this.pivot;
+			this.mesh.scale = this.scale;
 			this.UpdateMesh();
 		}
 	}
@@ -45,8 +44,8 @@ public class LevelMesh : MonoBehaviour
 	{
 		if (this.updateRuntime || (Application.isEditor && !Application.isPlaying))
 		{
-			this.mesh.pivot = (this.pivot);
-			this.mesh.scale = (this.scale);
+			this.mesh.pivot = this.pivot;
+			this.mesh.scale = this.scale;
 			this.UpdateMesh();
 		}
 	}
@@ -75,9 +74,9 @@ public class MeshHandle : MonoBehaviour
 {
 	private void OnDrawGizmos()
 	{
-		Gizmos.color = (new Color(1f, 0f, 0f, 0.25f));
+		Gizmos.color = new Color(1f, 0f, 0f, 0.25f);
 		Gizmos.DrawSphere(base.transform.position, 0.25f);
-		Gizmos.color = (Color.white);
+		Gizmos.color = Color.white;
 	}
 }
 
@@ -166,8 +165,7 @@ public class RebuildMeshFromData : MonoBehaviour
 
 	public void RebuildMesh()
 	{
-		ProceduralMesh component = base.GetComponent<ProceduralMesh>();
-		component.BuildMesh();
+		base.GetComponent<ProceduralMesh>().BuildMesh();
 	}
 }
 
@@ -200,8 +198,8 @@ public class SetVertexColors : MonoBehaviour
 		{
 			colors[i] = this.color;
 		}
-		sharedMesh.colors = (colors);
-		meshFilter.sharedMesh = (sharedMesh);
+		sharedMesh.colors = colors;
+		meshFilter.sharedMesh = sharedMesh;
 	}
 
 	public Color color = Color.white;
@@ -254,8 +252,8 @@ public class Tube : LevelMesh
 			if (item.name != "Root") item.name = "node " + nodeIndex;
 			for (int i = 0; i < sides; i++)
 			{
-				Vector3 vector = new Vector3(Mathf.Cos((float)i * 360f / (float)sides * ((float)Math.PI / 180f)), Mathf.Sin((float)i * 360f / (float)sides * ((float)Math.PI / 180f)), 0f);
-				Vector2 uv = new Vector2(textureFrame.xMin + (float)i * (textureFrame.width / (float)sides), ((nodeIndex % 2 == 0) ? textureFrame.yMin : textureFrame.yMax));
+				Vector3 vector = new Vector3(Mathf.Cos(i * 360f / sides * Mathf.Deg2Rad), Mathf.Sin(i * 360f / sides * Mathf.Deg2Rad), 0f);
+				Vector2 uv = new Vector2(textureFrame.xMin + i * (textureFrame.width / sides), ((nodeIndex % 2 == 0) ? textureFrame.yMin : textureFrame.yMax));
 				mesh.AddVertex(item.localPosition + item.localRotation * vector * radius, (item.localRotation * vector).normalized, uv, color);
 			}
 			nodeIndex++;

@@ -26,7 +26,7 @@ public class LevelMeshCombiner : MonoBehaviour {
         c.BeginEditMesh();
 
         c.useTexcoordsAsActualSize = false;
-        float referenceRatio = (float)c.material.mainTexture.width / referenceTextureSize;
+        float referenceRatio = c.material.mainTexture.width / referenceTextureSize;
 
         int vertexOffset = 0;
         List<int> indexes = new List<int>();

@@ -4,8 +4,6 @@ public class LevelProp : MonoBehaviour {
 
 
     void Start() {
-        Renderer[] r = GetComponentsInChildren<Renderer>();
-
     }
 
     void Update() {

@@ -232,7 +232,7 @@ public class StatisticsManager : MonoBehaviour
 					forcedNextStat  = 3003;
 					int accuracy = 0;
 					if(statistics[PLAYER_PUNCHES] > 0){
-						accuracy = (int)(100f * (float)statistics[PLAYER_PUNCHES_LANDED]/(float)statistics[PLAYER_PUNCHES]);
+						accuracy = (int)(100f * statistics[PLAYER_PUNCHES_LANDED]/statistics[PLAYER_PUNCHES]);
 					}
 					return "PUNCH ACCURACY IS "+accuracy+"%";
 				case 3003:	

@@ -50,7 +50,7 @@ public class ArenaGame : GameManager
             break;
 		}
 
-        hud = (Hud)Instantiate(hudPrefab);
+        hud = Instantiate(hudPrefab);
         hud.gameManager = this;
 		
         StatisticsManager.OnArenaGameStarted();

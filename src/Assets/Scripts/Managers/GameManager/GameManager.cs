@@ -156,7 +156,7 @@ public class GameManager : MonoBehaviour
 	#region Public Functions
 	public Character CreatePlayer(int index, Spawnpoint spawn)
 	{
-		var Player = (Character)Instantiate(characterPrefab, spawn.transform.position, spawn.transform.rotation);
+		var Player = Instantiate(characterPrefab, spawn.transform.position, spawn.transform.rotation);
 		CharacterInput input;
 		if(GameServices.instance.useTouchscreenControls)
 		{
@@ -184,7 +184,7 @@ public class GameManager : MonoBehaviour
 	
 	public Character CreateAI(Spawnpoint spawn)
 	{
-		var AI = (Character)Instantiate(characterPrefab, spawn.transform.position, spawn.transform.rotation);
+		var AI = Instantiate(characterPrefab, spawn.transform.position, spawn.transform.rotation);
 		AI.gameObject.AddComponent<AICharacter>();
 		AI.stats.controllerType = CharacterInput.InputType.CPU;
 		aiInstances.Add(AI);

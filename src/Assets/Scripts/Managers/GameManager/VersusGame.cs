@@ -51,7 +51,7 @@ public class VersusGame : GameManager
 		CreatePlayer(0, GetSpawnpoint(Spawnpoint.SpawnType.Player,0));
 		CreatePlayer(1, GetSpawnpoint(Spawnpoint.SpawnType.Player,1));
 
-        hud = (Hud)Instantiate(hudPrefab);
+        hud = Instantiate(hudPrefab);
         hud.gameManager = this;
 
         StatisticsManager.OnVersusGameStarted();
