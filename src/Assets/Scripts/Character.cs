@@ -134,7 +134,7 @@ public class Character : MonoBehaviour
         rigidBodies = new Rigidbody[] { hip, spine0, spine1, head, legUpperLeft, legLowerLeft, legUpperRight, legLowerRight,
             armUpperLeft, armLowerLeft, handLeft, armUpperRight, armLowerRight, handRight};
 
-        characterParts = new CharacterPart[14];
+        characterParts = new CharacterPart[rigidBodies.Length];
         for(int i=0;i<rigidBodies.Length;i++)
         {
             try

@@ -200,14 +200,14 @@ public class StatisticsManager : MonoBehaviour
 					return "PLAYER 1 LANDED "+punchesLandedInMatch[0]+" OF "+punchesInMatch[0]	+" PUNCHES";
 				case 3:	
 					forcedNextStat  = 3001;
-					return "TOTAL OF "+statistics[0]+" KNOCKOUTS IN "+statistics[1]+" MATCHES";
+					return "TOTAL OF "+statistics[TOTAL_ENEMY_KNOCKOUTS]+" KNOCKOUTS IN "+statistics[ARENA_GAMES_PLAYED]+" MATCHES";
 				case 4:	
 					forcedNextStat = -1;
-					return statistics[1]+" MATCHES PLAYED";
+					return statistics[ARENA_GAMES_PLAYED]+" MATCHES PLAYED";
 					
 				case 5:	
 					forcedNextStat = -1;
-					return "TOTAL OF "+statistics[2]+" ENEMIES BEATEN UP WITH WEAPONS";
+					return "TOTAL OF "+statistics[ENEMY_WEAPON_KNOCKOUTS]+" ENEMIES BEATEN UP WITH WEAPONS";
 
 				case FORCE_NEW_HIGHSCORE:	
 					isHighScore = false;
