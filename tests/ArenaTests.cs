@@ -73,9 +73,12 @@ namespace Tests
             int queued = SpawnQueue(game);
             KnockOut(player, enemy);
             Assert.False(enemy.stats.isAlive);
+            var ai = enemy.GetComponent<AICharacter>();
+            ai.turnToAttackTargetForce = 0;
             Assert.Equal(1, game.score[0]);
             Assert.Equal(queued + 2, SpawnQueue(game));
-            Run("wait 0.1");
+            Run("wait 0.5");
+            Assert.Equal(0, ai.turnToAttackTargetForce);
             Assert.Equal("1", TextOf("Score1"));
             StatisticsManager.instance.Save();
             Assert.Equal(1, PlayerPrefs.GetInt("KUJA_STATISTIC_0"));

@@ -53,6 +53,32 @@ namespace Tests
         }
 
         [Fact]
+        public void PunchesTurnTheTorsoEitherWayAndKicksUseTheKickForce()
+        {
+            Match();
+            var player = Player();
+            Vector3 target = player.head.position + Vector3.back;
+            float Spin(int side)
+            {
+                Run("wait 1");
+                player.spine1.angularVelocity = Vector3.zero;
+                if (side >= 0) player.Attack(side, target);
+                EngineHost.Run(1);
+                return Vector3.Dot(player.spine1.angularVelocity, player.spine1.transform.right);
+            }
+            float still = Spin(-1), left = Spin(0) - still, right = Spin(1) - still;
+            Assert.True(left < -0.2f && right > 0.2f);
+
+            player.attackForce = 0;
+            player.kickForce = 40;
+            Run("wait 1");
+            Vector3 leg = player.legLowerLeft.velocity;
+            player.Kick(0, target);
+            EngineHost.Run(1);
+            Assert.True((player.legLowerLeft.velocity - leg).magnitude > 10f);
+        }
+
+        [Fact]
         public void CombosGrowForPlayersOnlyAndFadeGrabsHoldAndReleaseAndJumpsNeedGround()
         {
             Match();

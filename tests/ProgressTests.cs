@@ -72,6 +72,7 @@ namespace Tests
             Assert.Equal(Vector3.one, sound.transform.position);
             Assert.True(sound.GetComponent<AudioSource>().isPlaying);
             Assert.InRange(sound.GetComponent<AudioSource>().volume, 0.3f * 4.5f * 0.95f, 0.3f * 4.5f * 1.05f);
+            Assert.Null(AudioManager.Play("Punch", Vector3.one));
             Run("wait 0.65");
             Assert.False(sound.gameObject.activeSelf);
 
@@ -98,8 +99,10 @@ namespace Tests
             Run("wait 0.15");
             Assert.False(effect.gameObject.activeSelf);
             Assert.Same(container, effect.transform.parent);
+            effect.ReturnToPool();
+            Assert.Null(gardador.Pooling.PoolingManager.Get("Sparks"));
 
-            var taken = Enumerable.Range(0, 40).Select(_ => gardador.Pooling.PoolingManager.Get(0)).ToList();
+            var taken = Enumerable.Range(0, 40).Select(_ => gardador.Pooling.PoolingManager.Get("WeaponEffects")).ToList();
             taken.ForEach(p => p.gameObject.SetActive(true));
             Assert.Equal(40, taken.Distinct().Count());
             gardador.Pooling.PoolingManager.Clear();

@@ -50,6 +50,13 @@ namespace Tests
                 parts.Select(p => (p.transform.position - quad.transform.position).ToString()).OrderBy(v => v));
             quad.Split(2, 2);
             Assert.Equal(5, quad.GetComponentsInChildren<Quad>().Length);
+
+            var turned = level.AddQuad();
+            turned.transform.rotation = Quaternion.Euler(20, 0, 0);
+            Run("wait 0.05");
+            level.GetComponent<LevelMeshCombiner>().Combine();
+            Vector3 facing = turned.transform.rotation * Vector3.forward;
+            Assert.Contains(level.GetComponent<MeshFilter>().sharedMesh.normals, n => Vector3.Distance(n, facing) < 0.01f);
         }
 
         [Fact]

@@ -47,6 +47,7 @@ public class AICharacter : CharacterInput {
 		while (true) {
 			if (!character.stats.isAlive) {
 				yield return null;
+				continue;
 			}
 
 			ResolveTarget();

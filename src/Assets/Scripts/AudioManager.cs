@@ -195,6 +195,7 @@ public class AudioManager : MonoBehaviour
 
 		internal AudioClip GetClip ()
 		{
+			lastPlayTime = Time.time;
 			if ( clips.Length == 1 )
 				return clips[0];
 
@@ -206,7 +207,6 @@ public class AudioManager : MonoBehaviour
 				}
 
 			lastIndex = rand;
-			lastPlayTime = Time.time;
 			return clips[rand];
 		}
 	}

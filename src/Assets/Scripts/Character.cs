@@ -895,7 +895,7 @@ public class Character : MonoBehaviour
         bool hasWeapon = (leftHandWeapon != null && side == 0) || (rightHandWeapon != null && side == 1);
         float targetMult = Mathf.Sign(Vector3.Dot(Vector3.Normalize(FlattenV3(hip.transform.up)), Vector3.Normalize(FlattenV3(worldPoint - hip.transform.position))));
         currentAttackSpinForce += (hasWeapon ? attackSpinForceWithWeapon : attackSpinForce) *
-            targetMult * side * stats.clampedStamina;
+            targetMult * (side == 0 ? -1 : 1) * stats.clampedStamina;
 
         AddImpulse(dir * 10f);
 
@@ -922,7 +922,7 @@ public class Character : MonoBehaviour
         Vector3 dir = (worldPoint - (side == 0 ? handLeft : handRight).transform.position);
         dir.Normalize();
 
-        kickDirections[side] = dir * attackForce * stats.clampedStamina;
+        kickDirections[side] = dir * kickForce * stats.clampedStamina;
         currentAttackSpinForce = attackSpinForce * (side == 0 ? -1 : 1);
 
         dodgeTorque = dodgeTorque + Vector3.up * 300f;
@@ -933,7 +933,7 @@ public class Character : MonoBehaviour
     //if the character has enough stamina, it jumps
     public void Jump()
     {
-        if (stats.isAlive && isGrounded && isBalanced && stats.HasStamina(stats.staminaNeededToJump))
+        if (stats.isAlive && !isPeaceful && isGrounded && isBalanced && stats.HasStamina(stats.staminaNeededToJump))
         {
             OnBalanceLost();
             notGroundedTimer = 15;

@@ -78,7 +78,7 @@ public class CharacterOutfit : MonoBehaviour
         {
             material = new Material(Level.Current.baseMaterial);
             material.shader = Shader.Find("Lanrato/Unified Lightmapped");
-            material.SetFloat("_Shadow", bodyRenderer.material.GetFloat("_Shadow"));
+            material.SetFloat("_Shadow", bodyRenderer.sharedMaterial.GetFloat("_Shadow"));
         }
 
         if (null == texture)

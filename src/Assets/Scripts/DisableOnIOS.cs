@@ -13,5 +13,11 @@ public class DisableOnIOS : MonoBehaviour
 		{
 			base.gameObject.SetActive(false);
 		}
+		#if UNITY_IOS
+		if (ios)
+		{
+			base.gameObject.SetActive(false);
+		}
+		#endif
 	}
 }

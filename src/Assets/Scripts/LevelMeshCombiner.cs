@@ -53,7 +53,7 @@ public class LevelMeshCombiner : MonoBehaviour {
 
             // Vertexes
             for (int i = 0; i < mesh.vertexBuf.Count; i++) {
-                c.AddVertex(filter.transform.TransformPoint(MeshGenerator.ProceduralMesh.MulV3(mesh.vertexBuf[i].position, filter.scale)), mesh.vertexBuf[i].normal, mesh.vertexBuf[i].texCoord * referenceRatio, mesh.vertexBuf[i].color);
+                c.AddVertex(filter.transform.TransformPoint(MeshGenerator.ProceduralMesh.MulV3(mesh.vertexBuf[i].position, filter.scale)), filter.transform.TransformDirection(mesh.vertexBuf[i].normal), mesh.vertexBuf[i].texCoord * referenceRatio, mesh.vertexBuf[i].color);
             }
 
             for (int j = 0; j < mesh.indexBuf.Count; j++) {

@@ -79,6 +79,7 @@ namespace gardador.Pooling
                }
 
                var o = pool.Dequeue();
+               o.isPooled = false;
                active.AddLast(o);
                return o;
            }
@@ -89,6 +90,7 @@ namespace gardador.Pooling
 
                active.Remove(p);
                pool.Enqueue(p);
+               p.isPooled = true;
                p.transform.parent = parentObject;
                p.gameObject.SetActive(false);
            }
@@ -162,7 +164,7 @@ namespace gardador.Pooling
                return null;
            }
 
-           if(catID < instance.categories.Length)
+           if(catID >= 0 && catID < instance.categories.Length)
            {
                return instance.categories[catID].GetRandom();
            }
@@ -207,7 +209,7 @@ namespace gardador.Pooling
                    return i;
                }
            }
-           return 0;
+           return -1;
        }
 
        public static void Clear()
